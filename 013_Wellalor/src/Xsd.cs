@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Schema;
+
+namespace Wellalor
+{
+    public class Xsd
+    {
+        public static String Waliduj(String[] args)
+        {
+            bool error;
+            // args must hold at least two paths; these reads sit outside the try, so a shorter
+            // array throws to the caller.
+            string file = args[0];
+            string schemaFile = args[1];
+            try
+            {
+                XDocument file1 = XDocument.Load(file, LoadOptions.None);
+                XDocument file2 = XDocument.Load(schemaFile);
+                XmlSchemaSet schemas = new XmlSchemaSet();
+                // A null namespace takes the target namespace from the schema itself.
+                schemas.Add(null, XmlReader.Create(new StringReader(file2.ToString())));
+                error = false;
+                file1.Validate(schemas, (o, e) =>
+                {
+                    // Runs once per validation error and overwrites the file each time, so only
+                    // the last message remains.
+                    File.WriteAllText(Path.ChangeExtension(file, ".bladXSD"), e.Message);
+                    error = true;
+                });
+                if (error == false)
+                {
+                    File.WriteAllText(Path.ChangeExtension(file, ".OKxsd"), "Plik został zwalidowany poprawnie");                   
+                }
+                return null;
+            }
+            catch (XmlException e)
+            {
+                File.WriteAllText(Path.ChangeExtension(file, ".bladXSD"),e.Message);
+                return null;
+            }
+            catch (Exception ex)
+            {
+                // Null means the result was written to disk; any other text is the failure.
+                return ex.ToString();
+            }            
+        }
+    }
+}
