@@ -27,7 +27,7 @@ namespace Wellalor
                 }
             }
             // A null result means no error, so nothing is shown.
-            var komunikat = mf_Xsd.Xsd.Waliduj(args);
+            var komunikat = Xsd.Waliduj(args);
             if (komunikat != null)
                 MessageBox.Show(komunikat, "Błąd");
         }

@@ -351,6 +351,7 @@ namespace MailsC
                 // the message has been fully built.
                 client.Port = smtpport;
                 client.Host = smtphost;
+                client.EnableSsl = ssl;
                 client.Send(message1);
             message1 = null;
             client = null;

@@ -1,0 +1,59 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+
+namespace Tests
+{
+    /// <summary>Temporary working folder, build locations and process runs shared by the tests.</summary>
+    public sealed class TempDir : IDisposable
+    {
+        public string Path { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "enterprise-tests-" + Guid.NewGuid().ToString("N"));
+        public TempDir() { Directory.CreateDirectory(Path); }
+        public string this[string name] => System.IO.Path.Combine(Path, name);
+        public string Write(string name, string text) { File.WriteAllText(this[name], text); return this[name]; }
+        public void Dispose() { try { Directory.Delete(Path, true); } catch (IOException) { } }
+    }
+
+    public static class Build
+    {
+        public static readonly string Root = FindRoot();
+
+        static string FindRoot()
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "Enterprise.slnx"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            return dir;
+        }
+
+        public static string Output(string project, string file) => Path.Combine(Root, "build", project, file);
+
+        /// <summary>Runs a built program under mono in the given folder; returns its exit code and output.</summary>
+        public static (int code, string output) Run(string workDir, string exe, string args, int timeoutMs = 60000, Action<ProcessStartInfo> setup = null)
+        {
+            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + args)
+            {
+                WorkingDirectory = workDir, UseShellExecute = false,
+                RedirectStandardOutput = true, RedirectStandardError = true
+            };
+            setup?.Invoke(psi);
+            using (var p = Process.Start(psi))
+            {
+                var err = p.StandardError.ReadToEndAsync();
+                var output = p.StandardOutput.ReadToEndAsync();
+                if (!p.WaitForExit(timeoutMs)) { p.Kill(); throw new TimeoutException(exe + " did not end"); }
+                return (p.ExitCode, output.Result + err.Result);
+            }
+        }
+
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            var port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>006 and 007 (XSD validation) and 008 (XSLT), run as the user runs them.</summary>
+    public class XmlToolsTests
+    {
+        const string Schema = "<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema'><xs:element name='r'><xs:complexType><xs:sequence>" +
+                              "<xs:element name='n' type='xs:int' maxOccurs='unbounded'/></xs:sequence></xs:complexType></xs:element></xs:schema>";
+        const string Schema2 = "<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' targetNamespace='urn:b'><xs:element name='b' type='xs:string'/></xs:schema>";
+
+        static string Wellalor(string part) => Build.Output(part, "Wellalor.exe");
+
+        [Fact]
+        public void Validation006AgainstSeveralSchemasWritesOkOrEveryErrorOrTheParserMessage()
+        {
+            using (var d = new TempDir())
+            {
+                d.Write("a.xsd", Schema); d.Write("b.xsd", Schema2);
+                d.Write("ok.xml", "<r><n>1</n><n>2</n></r>");
+                d.Write("bad.xml", "<r><n>x</n><n>y</n></r>");
+                d.Write("mal.xml", "<r><n>");
+                foreach (var f in new[] { "ok", "bad", "mal" })
+                    Assert.Equal(0, Build.Run(d.Path, Wellalor("006_Wellalor"), f + ".xml a.xsd b.xsd").code);
+
+                Assert.Equal("Plik został zwalidowany poprawnie", File.ReadAllText(d["ok.OKxsd"]));
+                Assert.False(File.Exists(d["ok.bladXSD"]));
+                var errors = File.ReadAllText(d["bad.bladXSD"]);
+                Assert.Contains("'x'", errors);
+                Assert.Contains("'y'", errors);
+                Assert.False(File.Exists(d["bad.OKxsd"]));
+                Assert.Contains("not closed", File.ReadAllText(d["mal.bladXSD"]));
+            }
+        }
+
+        [Fact]
+        public void Validation007KeepsOnlyTheLastError()
+        {
+            using (var d = new TempDir())
+            {
+                d.Write("a.xsd", Schema);
+                d.Write("ok.xml", "<r><n>1</n></r>");
+                d.Write("bad.xml", "<r><n>x</n><n>y</n></r>");
+                d.Write("mal.xml", "<r><n>");
+                foreach (var f in new[] { "ok", "bad", "mal" })
+                    Build.Run(d.Path, Wellalor("007_Wellalor"), f + ".xml a.xsd");
+
+                Assert.Equal("Plik został zwalidowany poprawnie", File.ReadAllText(d["ok.OKxsd"]));
+                var error = File.ReadAllText(d["bad.bladXSD"]);
+                Assert.Contains("'y'", error);
+                Assert.DoesNotContain("'x'", error);
+                Assert.False(File.Exists(d["bad.OKxsd"]));
+                Assert.Contains("not closed", File.ReadAllText(d["mal.bladXSD"]));
+            }
+        }
+
+        [Fact]
+        public void Transform008WritesTheHtmlAndTheMarker()
+        {
+            using (var d = new TempDir())
+            {
+                d.Write("in.xml", "<r><n>1</n><n>2</n></r>");
+                d.Write("style.xsl", "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'>" +
+                                     "<xsl:template match='/'><html><body>n=<xsl:value-of select='count(//n)'/></body></html></xsl:template></xsl:stylesheet>");
+                var exe = Build.Output("008_Drarano", "Drarano.exe");
+                Build.Run(d.Path, exe, "t1 in.xml style.xsl");
+                Assert.Contains("n=2", File.ReadAllText(d["in.html"]));
+                Assert.StartsWith("Przeksztalcono plik", File.ReadAllText(d["in.OKxslt"]));
+
+                // The fourth argument names the output, which need not exist yet.
+                Build.Run(d.Path, exe, "t1 in.xml style.xsl out.html");
+                Assert.Contains("n=2", File.ReadAllText(d["out.html"]));
+            }
+        }
+
+        [Fact]
+        public void Transform008OfAMalformedInputWritesTheParserMessage()
+        {
+            using (var d = new TempDir())
+            {
+                d.Write("in.xml", "<r><n>");
+                d.Write("style.xsl", "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'/>");
+                Build.Run(d.Path, Build.Output("008_Drarano", "Drarano.exe"), "t1 in.xml style.xsl");
+                Assert.Contains("not closed", File.ReadAllText(d["in.bladXSLT"]));
+                Assert.False(File.Exists(d["in.OKxslt"]));
+            }
+        }
+    }
+}
