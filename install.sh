@@ -4,4 +4,4 @@ set -e
 export DEBIAN_FRONTEND=noninteractive
 apt-get update
 apt-get install -y --no-install-recommends mono-devel libmono-system-windows-forms4.0-cil libgdiplus \
-  xvfb xdotool python3 python3-aiosmtpd gcc libc6-dev ca-certificates
+  xvfb xdotool python3 python3-aiosmtpd gcc libc6-dev ca-certificates openssl

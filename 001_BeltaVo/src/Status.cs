@@ -16,7 +16,7 @@ namespace BeltaVo
         /// Writes the read failure as a SOAP envelope at path. Only the Upo folder is created here;
         /// the folder of path must already exist.
         /// </summary>
-        public void ZapiszBladDoPliku(string path, CannotReadInitUploadObjectException e, string referenceName)
+        public void ZapiszBladDoPliku(string path, CannotReadInitUploadObjectException e, string referenceName = null)
         {
             //Zapisuje błąd odczytu obiektu InitUploadObject
             if (!Directory.Exists(Properties.Settings.Default.Upo))

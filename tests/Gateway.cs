@@ -1,0 +1,107 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// A running gateway stand-in, and a signing certificate (issued by a test CA) in the Mono certificate
+    /// stores of a HOME of its own, shared by the BeltaVo and landalor tests.
+    /// </summary>
+    public sealed class GatewayFixture : IDisposable
+    {
+        public readonly TempDir Dir = new TempDir();
+        public readonly string Address;
+        public string Home => Dir["home"];
+        public string Pem => Dir[@"gw/gateway.pem"];
+        readonly Process gateway;
+
+        public GatewayFixture()
+        {
+            Directory.CreateDirectory(Home);
+            Exec("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.pem -days 3650 -subj /CN=TestCA -addext basicConstraints=critical,CA:TRUE -addext keyUsage=critical,keyCertSign,cRLSign");
+            Exec("openssl", "req -newkey rsa:2048 -nodes -keyout user.key -out user.csr -subj /CN=Jan_Kowalski");
+            Exec("openssl", "x509 -req -in user.csr -CA ca.pem -CAkey ca.key -CAcreateserial -out user.pem -days 3650");
+            Exec("openssl", "x509 -in ca.pem -outform der -out ca.cer");
+            Exec("openssl", "x509 -in user.pem -outform der -out user.cer");
+            Exec("openssl", "pkcs12 -export -in user.pem -inkey user.key -out user.pfx -passout pass:test -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
+            Exec("certmgr", "-add -c Trust ca.cer");
+            Exec("certmgr", "-add -c My user.cer");
+            Exec("certmgr", "-importKey -c -p test My user.pfx");
+
+            Address = "http://127.0.0.1:" + Build.FreePort() + "/";
+            gateway = Process.Start(new ProcessStartInfo("mono", "\"" + Build.Output("Gateway", "Gateway.exe") + "\" " + Address + " gw")
+                { WorkingDirectory = Dir.Path, UseShellExecute = false, RedirectStandardOutput = true });
+            gateway.OutputDataReceived += (s, e) => { };
+            gateway.BeginOutputReadLine();
+            for (int i = 0; i < 600 && !File.Exists(Pem); i++) Thread.Sleep(100);
+            Thread.Sleep(500);
+        }
+
+        void Exec(string file, string args)
+        {
+            var psi = new ProcessStartInfo(file, args) { WorkingDirectory = Dir.Path, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            psi.EnvironmentVariables["HOME"] = Home;
+            psi.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+            using (var p = Process.Start(psi))
+            {
+                var err = p.StandardError.ReadToEndAsync();
+                p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0) throw new InvalidOperationException(file + " " + args + ": " + err.Result);
+            }
+        }
+
+        /// <summary>
+        /// Runs BeltaVo from a copy of its build folder whose config points at the gateway and at jpkFolder,
+        /// in work, answering the certificate dialog with Enter as a user would.
+        /// </summary>
+        public string RunBeltaVo(TempDir work, string args, string jpkFolder, string publicKey)
+        {
+            var app = work["app"];
+            Directory.CreateDirectory(app);
+            foreach (var f in Directory.GetFiles(Path.GetDirectoryName(Build.Output("001_BeltaVo", "BeltaVo.exe"))))
+                File.Copy(f, Path.Combine(app, Path.GetFileName(f)));
+            var config = Path.Combine(app, "BeltaVo.exe.config");
+            var settings = File.ReadAllText(config).Replace("https://e-dokumenty.mf.gov.pl/", Address);
+            if (jpkFolder != null) settings = settings.Replace(@"<value>C:\taltavio2us</value>", "<value>" + jpkFolder + "</value>");
+            File.WriteAllText(config, settings);
+            File.Copy(publicKey, work[@"C:\Program Files\TALTAVIO\3af5843ae11db6d94edf0ea502b5cd1a.pem"], true);
+
+            // Enter, while the dialog (found by its Anuluj button) shows: a key pressed while it is still mapping is lost.
+            var done = false;
+            var answer = new Thread(() =>
+            {
+                var seen = false;
+                for (int i = 0; i < 600 && !done; i++)
+                {
+                    var search = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name ^Anuluj$") { UseShellExecute = false, RedirectStandardOutput = true });
+                    var visible = search.StandardOutput.ReadToEnd().Trim() != "";
+                    search.WaitForExit();
+                    if (visible) { seen = true; Thread.Sleep(700); Process.Start("xdotool", "key Return").WaitForExit(); }
+                    else if (seen) return;
+                    Thread.Sleep(200);
+                }
+            }) { IsBackground = true };
+            answer.Start();
+            var run = Build.Run(work.Path, Path.Combine(app, "BeltaVo.exe"), args, 120000, p =>
+            {
+                p.EnvironmentVariables["HOME"] = Home;
+                p.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+            });
+            done = true;
+            return run.output;
+        }
+
+        public void Dispose()
+        {
+            try { gateway.Kill(); } catch (InvalidOperationException) { }
+            Dir.Dispose();
+        }
+    }
+
+    [CollectionDefinition("Gateway")]
+    public class GatewayCollection : ICollectionFixture<GatewayFixture> { }
+}
