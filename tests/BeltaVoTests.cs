@@ -55,10 +55,10 @@ namespace Tests
                 // The key is encrypted for another certificate, so the gateway cannot read it and refuses.
                 // One named file is taken from the default JPKsFolder: the literal name C:\taltavio2us\b.xml.
                 d.Write(@"C:\taltavio2us\b.xml", Jpk);
-                gateway.RunBeltaVo(d, "JPK b.xml", null, gateway.Dir["user.pem"]);
+                var output = gateway.RunBeltaVo(d, "JPK b.xml", null, gateway.Dir["user.pem"]);
 
                 Assert.False(File.Exists(d[@"C:\taltavio2us\b.xml"]));
-                Assert.True(File.Exists(d[@"C:\taltavio2us\b.niewyslane"]));
+                Assert.True(File.Exists(d[@"C:\taltavio2us\b.niewyslane"]), string.Join(" ", Directory.GetFileSystemEntries(d.Path)) + output);
                 var blad = Xml(d[@"C:\taltavio2us\b.blad"]);
                 Assert.Equal("400", blad.Descendants().Single(e => e.Name.LocalName == "Status").Value);
                 Assert.Contains("Nie można odszyfrować klucza AES", blad.Descendants().Single(e => e.Name.LocalName == "Opis").Value);

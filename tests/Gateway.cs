@@ -95,6 +95,27 @@ namespace Tests
             return run.output;
         }
 
+        const string Jpk = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><JPK xmlns=\"http://jpk.mf.gov.pl/wzor/2017/11/13/1113/\"><Naglowek>" +
+                           "<KodFormularza kodSystemowy=\"JPK_VAT (3)\" wersjaSchemy=\"1-1\">JPK_VAT</KodFormularza></Naglowek></JPK>";
+        string record;
+
+        /// <summary>
+        /// The .status record that BeltaVo wrote for jpk.xml, a document the gateway accepted (sent once).
+        /// </summary>
+        public string SentRecord()
+        {
+            if (record == null)
+            {
+                var work = new TempDir();
+                Directory.CreateDirectory(work["jpk"]);
+                work.Write("jpk/jpk.xml", Jpk);
+                RunBeltaVo(work, "JPK", work["jpk"], Pem);
+                record = File.ReadAllText(work[@"C:\taltavio2us\Upo\jpk.xml.status"]);
+                work.Dispose();
+            }
+            return record;
+        }
+
         public void Dispose()
         {
             try { gateway.Kill(); } catch (InvalidOperationException) { }

@@ -57,3 +57,37 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>A server of the test's own that gives every request the same answer.</summary>
+    public sealed class FixedAnswerServer : IDisposable
+    {
+        readonly HttpListener listener = new HttpListener();
+        public string Address { get; } = "http://127.0.0.1:" + Build.FreePort() + "/";
+
+        public FixedAnswerServer(int status, string body)
+        {
+            listener.Prefixes.Add(Address);
+            listener.Start();
+            new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var context = listener.GetContext();
+                        var bytes = System.Text.Encoding.UTF8.GetBytes(body);
+                        context.Response.StatusCode = status;
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (HttpListenerException) { }
+                catch (ObjectDisposedException) { }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose() => listener.Close();
+    }
+}

@@ -213,7 +213,7 @@ namespace landalor
 
             zapisz_do_temp(referenceNumber);
 
-            string url_transfer = "https://e-dokumenty.mf.gov.pl/api/Storage/Status/";
+            string url_transfer = BeltaVo.Properties.Settings.Default.Status;
 
             string url = url_transfer + referenceNumber;
 

@@ -80,7 +80,7 @@ namespace Gateway
             else if (request.HttpMethod == "POST" && path == "api/Storage/FinishUpload")
                 FinishUpload(context);
             else if (request.HttpMethod == "GET" && path.StartsWith("api/Storage/Status/"))
-                Status(context, path.Substring("api/Storage/Status/".Length));
+                Status(context, Uri.UnescapeDataString(path.Substring("api/Storage/Status/".Length)));
             else
                 Answer(context.Response, 404, Error(404, "Nieznany adres"));
         }
@@ -107,6 +107,9 @@ namespace Gateway
             try
             {
                 upload.Key = key.Decrypt(Convert.FromBase64String(xml.Descendants(Ns + "EncryptionKey").Single().Value), false);
+                // Mono's PKCS#1 decoding may pass a key encrypted for another certificate as bytes of
+                // another length: an AES-256 key has 32.
+                if (upload.Key.Length != 32) throw new CryptographicException();
             }
             catch (CryptographicException)
             {

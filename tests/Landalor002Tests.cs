@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using landalor;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>002: the receipt status check, from the record BeltaVo wrote, against the gateway stand-in.</summary>
+    [Collection("Gateway")]
+    public class Landalor002Tests : IDisposable
+    {
+        const string Record = @"c:\taltavio2us\upo\jpk.xml.status";
+        readonly GatewayFixture gateway;
+        readonly TempDir d = new TempDir();
+        readonly string cwd = Environment.CurrentDirectory;
+
+        public Landalor002Tests(GatewayFixture gateway)
+        {
+            this.gateway = gateway;
+            BeltaVo.Properties.Settings.Default["Status"] = gateway.Address + "api/Storage/Status/";
+            File.Copy(Build.Output("002_landalor", "upo.xsl"), d["upo.xsl"]);
+            Environment.CurrentDirectory = d.Path;
+        }
+
+        public void Dispose()
+        {
+            Environment.CurrentDirectory = cwd;
+            d.Dispose();
+        }
+
+        static string Field(string record, string name) => XDocument.Parse(record).Descendants().Single(e => e.Name.LocalName == name).Value;
+
+        [Fact]
+        public void WritesTheReceiptAndItsPageForAnAcceptedDocument()
+        {
+            var record = gateway.SentRecord();
+            d.Write(Record, record);
+            Upo.SprawdzStatus("jpk.xml");
+
+            var upo = File.ReadAllText(d[@"c:\taltavio2us\upo\jpk.xml.upo"]);
+            Assert.Contains(Field(record, "refId"), upo);
+            Assert.Contains("<NazwaPliku>jpk.xml</NazwaPliku>", upo);
+            var page = File.ReadAllText(d[@"c:\taltavio2us\upo\jpk.xml.html"]);
+            Assert.Contains("Urzędowe Poświadczenie Odbioru", page);
+            Assert.Contains(Field(record, "refId"), page);
+        }
+
+        [Fact]
+        public void AnotherCodeRefreshesOnlyTheRecordAndAMissingRecordOrRefIdIsReported()
+        {
+            d.Write(Record, gateway.SentRecord());
+            using (var server = new FixedAnswerServer(200, "{\"Code\":300,\"Description\":\"W trakcie\",\"Upo\":\"\"}"))
+            {
+                BeltaVo.Properties.Settings.Default["Status"] = server.Address;
+                Assert.Null(Upo.SprawdzStatus("jpk.xml"));
+            }
+            var record = File.ReadAllText(d[Record]);
+            Assert.Equal("300", Field(record, "Status"));
+            Assert.Equal("W trakcie", Field(record, "StatusOpis"));
+            Assert.False(File.Exists(d[@"c:\taltavio2us\upo\jpk.xml.upo"]));
+
+            Assert.Equal(@"Plik c:\taltavio2us\upo\brak.xml.status nie istnieje", Upo.SprawdzStatus("brak.xml"));
+
+            // Without a refId the gateway is asked for "błąd", which it does not know: the 404 is reported.
+            d.Write(@"c:\taltavio2us\upo\bez.xml.status", "<Envelope><Status>200</Status><StatusOpis>OK</StatusOpis></Envelope>");
+            BeltaVo.Properties.Settings.Default["Status"] = gateway.Address + "api/Storage/Status/";
+            Assert.Contains("404", Upo.SprawdzStatus("bez.xml"));
+            Assert.Equal("200", Field(File.ReadAllText(d[@"c:\taltavio2us\upo\bez.xml.status"]), "Status"));
+        }
+    }
+}

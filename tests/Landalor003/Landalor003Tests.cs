@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using landalor;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>003: the receipt status check through BeltaVo's settings, with the gateway stand-in as http_proxy.</summary>
+    [Collection("Gateway")]
+    public class Landalor003Tests : IDisposable
+    {
+        const string Record = @"C:\taltavio2us\Upo\jpk.xml.status";
+        readonly GatewayFixture gateway;
+        readonly TempDir d = new TempDir();
+        readonly string cwd = Environment.CurrentDirectory;
+
+        public Landalor003Tests(GatewayFixture gateway)
+        {
+            this.gateway = gateway;
+            // The connection check reads http://www.google.com, which the gateway answers as the proxy.
+            Environment.SetEnvironmentVariable("http_proxy", gateway.Address);
+            Environment.SetEnvironmentVariable("no_proxy", "127.0.0.1");
+            BeltaVo.Properties.Settings.Default["Status"] = gateway.Address + "api/Storage/Status/";
+            File.Copy(Build.Output("003_landalor", "upo.xsl"), d["upo.xsl"]);
+            Environment.CurrentDirectory = d.Path;
+        }
+
+        public void Dispose()
+        {
+            Environment.CurrentDirectory = cwd;
+            d.Dispose();
+        }
+
+        static string Field(string record, string name) => XDocument.Parse(record).Descendants().Single(e => e.Name.LocalName == name).Value;
+
+        [Fact]
+        public void WritesTheReceiptAndItsPageForAnAcceptedDocument()
+        {
+            var record = gateway.SentRecord();
+            d.Write(Record, record);
+            Upo.SprawdzStatus("jpk.xml");
+
+            var upo = File.ReadAllText(d[@"C:\taltavio2us\Upo\jpk.xml.upo"]);
+            Assert.Contains(Field(record, "refId"), upo);
+            Assert.Contains("<NazwaPliku>jpk.xml</NazwaPliku>", upo);
+            var page = File.ReadAllText(d[@"C:\taltavio2us\Upo\jpk.xml.html"]);
+            Assert.Contains("Urzędowe Poświadczenie Odbioru", page);
+            Assert.Contains(Field(record, "refId"), page);
+        }
+
+        [Fact]
+        public void AnUnknownReferenceRefreshesOnlyTheRecordAndAMissingRecordIsReported()
+        {
+            // Without a refId the gateway is asked for "błąd" and answers its error status, which is recorded.
+            d.Write(Record, "<Envelope><Status>200</Status><StatusOpis>OK</StatusOpis></Envelope>");
+            Assert.Null(Upo.SprawdzStatus("jpk.xml"));
+            var record = File.ReadAllText(d[Record]);
+            Assert.Equal("404", Field(record, "Status"));
+            Assert.Contains("błąd", Field(record, "StatusOpis"));
+            Assert.False(File.Exists(d[@"C:\taltavio2us\Upo\jpk.xml.upo"]));
+
+            Assert.Equal(@"Plik C:\taltavio2us\Upo\brak.xml.status nie istnieje", Upo.SprawdzStatus("brak.xml"));
+        }
+
+        [Fact]
+        public void AnUnavailableGatewayIsReported()
+        {
+            d.Write(Record, gateway.SentRecord());
+            using (var server = new FixedAnswerServer(503, ""))
+            {
+                BeltaVo.Properties.Settings.Default["Status"] = server.Address;
+                Assert.Equal("Serwis e-dokumenty.mf.gov.pl jest obecnie niedostępny. Spróbuj ponownie później", Upo.SprawdzStatus("jpk.xml"));
+            }
+            Assert.Equal("200", Field(File.ReadAllText(d[Record]), "Status"));
+        }
+    }
+}
