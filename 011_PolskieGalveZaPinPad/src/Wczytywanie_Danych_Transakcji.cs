@@ -1,3 +1,4 @@
+using Sybeno.ECRTestApplication.ECRUtil;
 using System;
 using System.Windows.Forms;
 using System.IO;
