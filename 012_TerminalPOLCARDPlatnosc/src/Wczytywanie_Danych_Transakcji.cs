@@ -1,3 +1,4 @@
+using Sybeno.ECRTestApplication.ECRUtil;
 using System;
 using System.IO;
 using System.Windows.Forms;

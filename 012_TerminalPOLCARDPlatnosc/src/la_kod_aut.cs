@@ -38,10 +38,10 @@ namespace Terminal_POLCARD_Platnosc
 
         private void Form1_Shown(object sender, EventArgs e)
         {
-            // "Błąd" in the first element means the settings could not be read. The other indexes
+            // "Brak_Pliku" in the first element means there is no settings file. The other indexes
             // are: 1 mode, 2 IP, 3 port, 4 currency, 5 address port, 6 amount, 7 reference, 8
             // command.
-            if (wdt1.Wydaj_Dane_z_pliku()[0] != "Błąd")
+            if (wdt1.Wydaj_Dane_z_pliku()[0] != "Brak_Pliku")
             {
                 string tryb= wdt1.Wydaj_Dane_z_pliku()[1];
                 string Port = wdt1.Wydaj_Dane_z_pliku()[3];
