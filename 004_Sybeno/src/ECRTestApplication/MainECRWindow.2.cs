@@ -74,8 +74,7 @@ namespace ECRTestApplication
             TB_DoTxnResp_TransactionCurrencyCode.Text = ECRUtil.Util.GetCurrencySymbol(_PedServices._TransactionPublisher.TransactionCurrencyCodeOut);
             TB_DoTxnResp_TransactionCurrencyExp.Text = _PedServices._TransactionPublisher.TransactionCurrencyExpOut.ToString();
             WrtText.WriteLine("Waluta: " + TB_DoTxnResp_TransactionCurrencyCode.Text);
-            // The line labelled amount records the transaction currency exponent value.
-            WrtText.WriteLine("Kwota: " + TB_DoTxnResp_TransactionCurrencyExp.Text);
+            WrtText.WriteLine("Kwota: " + _PedServices._TransactionPublisher.TotalAmountOut);
             TB_DoTxnResp_CardCurrencyCode.Text = ECRUtil.Util.GetCurrencySymbol(_PedServices._TransactionPublisher.CardCurrencyCodeOut);
             TB_DoTxnResp_CardCurrencyExp.Text = _PedServices._TransactionPublisher.CardCurrencyExpOut.ToString();
             TB_DoTxnResp_TotalAmount.Text = _PedServices._TransactionPublisher.TotalAmountOut;
