@@ -38,24 +38,8 @@ namespace Sybeno.ECRTestApplication.Services
         public short IsDCCTransactionOut, IsTaxFreeRequiredOut, IsExchangeRateUpdateRequiredOut;
     }
 
-    public class GetLastTxnDataPublisher : Publisher
-    {
-        public string TransactionTypeOut = "", Amount1Out = "", Amount1LabelOut = "", CommercialCodeOut = "", TransactionStatusOut = "",
-            MessageNumberOut = "", EntryMethodOut = "", AcquirerMerchantIDOut = "", DateTimeOut = "", CardSchemeNameOut = "", PANOut = "",
-            StartDateOut = "", ExpiryDateOut = "", AuthorisationCodeOut = "", AcquirerResponseCodeOut = "", MerchantNameOut = "",
-            MerchantAddress1Out = "", MerchantAddress2Out = "", MerchantAddress3Out = "", MerchantAddress4Out = "", TransactionCurrencyCodeOut = "",
-            CardCurrencyCodeOut = "", TotalAmountOut = "", AdditionalAmountOut = "", EMVCardExpirationDateOut = "", AppEffectiveDateOut = "",
-            AIDOut = "", AppPreferredNameOut = "", AppLabelOut = "", TerminalIdentifierOut = "", EMVTransactionTypeOut = "", AppCryptogramOut = "",
-            RetrievalReferenceNumberOut = "", InvoiceNumberOut = "", BatchNumberOut = "", AcquirerNameOut = "", CustomLine1Out = "",
-            CustomLine2Out = "", CustomLine3Out = "", CustomLine4Out = "", DCCAmountOut = "", ConversionRateOut = "", CommissionOut = "",
-            TerminalCountryCodeOut = "", TerminalCurrencyCodeOut = "", FXMarkupOut = "", PANsequenceNumberOut = "", CashierIdentifierOut = "",
-            TableIdentifierOut = "", CardholderNameOut = "", AvailableBalanceOut = "", PreAuthRefNumOut = "", HostTextOut = "",
-            ApplicationIDOut = "", CommercialCodeDataOut = "", DonationAmountOut = "", AVSResponseOut = "", PartialAuthAmountOut = "";
-        public int TransactionCurrencyExponentOut, CardCurrencyExponentOut, FXExponentAppliedOut, TerminalCurrencyExponentOut, SuspectedFraudIndicatorOut;
-        public short IsDCCTransactionOut, IsTaxFreeRequiredOut, IsExchangeRateUpdateRequired;
-    }
-
-    public class SignaturePublisher : Publisher
+    /// <summary>The card transaction fields that the last-transaction and signature requests share.</summary>
+    public class CardTransactionPublisher : Publisher
     {
         public string TransactionTypeOut = "", EntryMethodOut = "", AcquirerMerchantIDOut = "", DateTimeOut = "", CardSchemeNameOut = "", PANOut = "",
             StartDateOut = "", ExpiryDateOut = "", AuthorisationCodeOut = "", AcquirerResponseCodeOut = "", MerchantNameOut = "",
@@ -64,11 +48,24 @@ namespace Sybeno.ECRTestApplication.Services
             AIDOut = "", AppPreferredNameOut = "", AppLabelOut = "", TerminalIdentifierOut = "", EMVTransactionTypeOut = "", AppCryptogramOut = "",
             RetrievalReferenceNumberOut = "", InvoiceNumberOut = "", BatchNumberOut = "", AcquirerNameOut = "", CustomLine1Out = "",
             CustomLine2Out = "", CustomLine3Out = "", CustomLine4Out = "", DCCAmountOut = "", ConversionRateOut = "", CommissionOut = "",
-            TerminalCountryCodeOut = "", TerminalCurrencyCodeOut = "", FXMarkupOut = "", PANSequenceNumberOut = "", CashierIdentifierOut = "",
+            TerminalCountryCodeOut = "", TerminalCurrencyCodeOut = "", FXMarkupOut = "", CashierIdentifierOut = "",
             TableIdentifierOut = "", CardholderNameOut = "", AvailableBalanceOut = "", PreAuthRefNumOut = "", HostTextOut = "",
             ApplicationIDOut = "", CommercialCodeDataOut = "", DonationAmountOut = "", AVSResponseOut = "", PartialAuthAmountOut = "";
         public int TransactionCurrencyExponentOut, CardCurrencyExponentOut, FXExponentAppliedOut, TerminalCurrencyExponentOut;
-        public short IsDCCTransactionOut, SignatureStatusIn;
+        public short IsDCCTransactionOut;
+    }
+
+    public class GetLastTxnDataPublisher : CardTransactionPublisher
+    {
+        public string Amount1Out = "", Amount1LabelOut = "", CommercialCodeOut = "", TransactionStatusOut = "", MessageNumberOut = "", PANsequenceNumberOut = "";
+        public int SuspectedFraudIndicatorOut;
+        public short IsTaxFreeRequiredOut, IsExchangeRateUpdateRequired;
+    }
+
+    public class SignaturePublisher : CardTransactionPublisher
+    {
+        public string PANSequenceNumberOut = "";
+        public short SignatureStatusIn;
     }
 
     public class DCCQuotationPublisher : Publisher

@@ -79,29 +79,17 @@ namespace ECRTestApplication
 
         private void BTN_CheckEligibility_Click(object sender, EventArgs e)
         {
-            if (TransactionEligibilityThread == null || !TransactionEligibilityThread.IsAlive)
-            {
-                TransactionEligibilityThread = new Thread(new ThreadStart(_PedServices.CheckTransactionEligibility));
-                TransactionEligibilityThread.Start();
-            }
+            Uruchom(ref TransactionEligibilityThread, _PedServices.CheckTransactionEligibility);
         }
 
         private void BTN_AdjustTipAmount_Click(object sender, EventArgs e)
         {
-            if (AdjustTipAmountThread == null || !AdjustTipAmountThread.IsAlive)
-            {
-                AdjustTipAmountThread = new Thread(new ThreadStart(_PedServices.AdjustTipAmount));
-                AdjustTipAmountThread.Start();
-            }
+            Uruchom(ref AdjustTipAmountThread, _PedServices.AdjustTipAmount);
         }
 
         private void BTN_GetLastTxnData_Click(object sender, EventArgs e)
         {
-            if (GetLastTxnThread == null || !GetLastTxnThread.IsAlive)
-            {
-                GetLastTxnThread = new Thread(new ThreadStart(_PedServices.GetLastTransactionData));
-                GetLastTxnThread.Start();
-            }
+            Uruchom(ref GetLastTxnThread, _PedServices.GetLastTransactionData);
         }
 
         private void RB_EnablePrintReceipt_CheckedChanged(object sender, EventArgs e)
@@ -188,10 +176,18 @@ namespace ECRTestApplication
             _PedServices._TransactionPublisher.CustomLine1In = TB_DoTxnReq_CustomLine1.Text;
             _PedServices._TransactionPublisher.CashierIDIn = TB_DoTxnReq_CashierID.Text;
             _PedServices._TransactionPublisher.TableIdentifierIn = TB_Table_ID.Text;
-            if (TransactionThread == null || !TransactionThread.IsAlive)
+            Uruchom(ref TransactionThread, _PedServices.DoTransaction);
+        }
+
+        /// <summary>
+        /// Starts an operation's thread unless the previous one is still running.
+        /// </summary>
+        private void Uruchom(ref Thread watek, ThreadStart operacja)
+        {
+            if (watek == null || !watek.IsAlive)
             {
-                TransactionThread = new Thread(new ThreadStart(_PedServices.DoTransaction));
-                TransactionThread.Start();
+                watek = new Thread(operacja);
+                watek.Start();
             }
         }
 
