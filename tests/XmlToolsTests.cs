@@ -75,6 +75,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Transform008InCallModeAlsoMarksItAndOpensThePage()
+        {
+            using (var d = new TempDir())
+            {
+                d.Write("in.xml", "<r/>");
+                d.Write("style.xsl", "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:template match='/'><p>t0</p></xsl:template></xsl:stylesheet>");
+                // This Mono cannot open a document, so the opening's failure is the answer.
+                var answer = Drarano.Xslt.Waliduj(new[] { "t0", d["in.xml"], d["style.xsl"] });
+                Assert.Contains("Win32Exception", answer);
+                Assert.Contains("<p>t0</p>", File.ReadAllText(d["in.html"]));
+                Assert.Equal("Przeksztalcono plik \nTryb z wywołaniem\n", File.ReadAllText(d["in.OKxslt"]));
+            }
+        }
+
+        [Fact]
         public void Transform008OfAMalformedInputWritesTheParserMessage()
         {
             using (var d = new TempDir())
