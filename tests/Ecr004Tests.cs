@@ -16,6 +16,8 @@ namespace Tests
         // Where the CUPS-PDF printer that .ci/run sets up puts what it prints.
         const string PrintedFolder = "/var/spool/cups-pdf/out";
 
+        static string output;
+
         static TempDir Pay(string address, string amount)
         {
             var d = new TempDir();
@@ -24,7 +26,7 @@ namespace Tests
             d.Write("root.pem", "certyfikat");
             d.Write(@"c:\TaltavioPinPad\ECRConf.ini", "[Transaction]\r\nAmount1Label=Kwota\r\nAmount1=" + amount + "\r\nCustomLine1=Dziekujemy\r\n" +
                     "CashierID=7\r\nTableID=3\r\n[Configuration]\r\nTerminalIPAddress=" + address + "\r\nCertificationPath=root.pem\r\n");
-            Build.Run(d.Path, Build.Output("004_Sybeno", "ECRTestApplication.exe"), "", 60000, p => p.EnvironmentVariables["HOME"] = d["home"]);
+            output = Build.Run(d.Path, Build.Output("004_Sybeno", "ECRTestApplication.exe"), "", 60000, p => p.EnvironmentVariables["HOME"] = d["home"]).output;
             return d;
         }
 
@@ -36,6 +38,7 @@ namespace Tests
             var started = DateTime.Now.AddSeconds(-1);
             using (var d = Pay("127.0.0.1", "12,50PLN"))
             {
+                Assert.True(File.Exists(d[@"C:\TaltavioPinPad\aut.ini"]), output);
                 Assert.EndsWith("Authorised" + Environment.NewLine, Result(d, "aut.ini"));
                 Assert.False(File.Exists(d[@"C:\TaltavioPinPad\blad.ini"]));
                 var record = Result(d, "paragon1.txt");

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -70,17 +71,20 @@ namespace Tests
             File.WriteAllText(config, settings);
             File.Copy(publicKey, work[@"C:\Program Files\TALTAVIO\3af5843ae11db6d94edf0ea502b5cd1a.pem"], true);
 
-            // Enter, while the dialog (found by its Anuluj button) shows: a key pressed while it is still mapping is lost.
+            // Clicks OK, while the dialog (found by its buttons) shows: a click before it is mapped is lost.
             var done = false;
             var answer = new Thread(() =>
             {
                 var seen = false;
                 for (int i = 0; i < 600 && !done; i++)
                 {
-                    var search = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name ^Anuluj$") { UseShellExecute = false, RedirectStandardOutput = true });
-                    var visible = search.StandardOutput.ReadToEnd().Trim() != "";
-                    search.WaitForExit();
-                    if (visible) { seen = true; Thread.Sleep(700); Process.Start("xdotool", "key Return").WaitForExit(); }
+                    var ok = Xdotool("search --onlyvisible --name ^OK$").Split('\n').LastOrDefault(w => w != "");
+                    if (ok != null && Xdotool("search --onlyvisible --name ^Anuluj$") != "")
+                    {
+                        seen = true;
+                        Thread.Sleep(500);
+                        Xdotool("mousemove --window " + ok + " 10 10 click 1");
+                    }
                     else if (seen) return;
                     Thread.Sleep(200);
                 }
@@ -114,6 +118,16 @@ namespace Tests
                 work.Dispose();
             }
             return record;
+        }
+
+        static string Xdotool(string args)
+        {
+            using (var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                var output = p.StandardOutput.ReadToEnd().Trim();
+                p.WaitForExit();
+                return output;
+            }
         }
 
         public void Dispose()

@@ -2,7 +2,7 @@
 // device: it simulates one PED, shared by every PedServices object. Only the members that 004 calls.
 // The address and certificate calls answer OK for a valid IP address and an existing file, an error
 // otherwise. DoTransaction authorises a sale of a valid positive amount (minor units after "PLN", "," and
-// "." are dropped) on a PED that has an address and declines otherwise, filling the transaction outputs from
+// "." are dropped) for an object given a valid address and declines otherwise, filling the transaction outputs from
 // the inputs; before its answer it hands its receipt lines to DoPrintJob, one line per UpdatePrintJobSection
 // hand-shake. WaitTerminalEvent and DoPrintJob wait for the transaction within a bound, then return.
 using System;
@@ -119,7 +119,6 @@ namespace Sybeno.ECRTestApplication.Services
     public class PedServices
     {
         // The one simulated PED.
-        static string pedAddress;
         static readonly ManualResetEvent transactionDone = new ManualResetEvent(false);
         static readonly Queue<string> receiptLines = new Queue<string>();
         static readonly AutoResetEvent receiptReady = new AutoResetEvent(false), receiptPrinted = new AutoResetEvent(false), lineTaken = new AutoResetEvent(false);
@@ -165,12 +164,15 @@ namespace Sybeno.ECRTestApplication.Services
 
         void Raise(EventHandler handler) => handler?.Invoke(this, EventArgs.Empty);
 
+        // Requests reach the PED at the address given to this object.
+        bool Linked() => IPAddress.TryParse(_SetTerminalIPAddressPublisher.IPAddressIn, out _);
+
         public void SetTerminalIPAddress()
         {
             var p = _SetTerminalIPAddressPublisher;
-            if (IPAddress.TryParse(p.IPAddressIn, out _))
+            if (Linked())
             {
-                pedAddress = p.IPAddressOut = p.IPAddressIn;
+                p.IPAddressOut = p.IPAddressIn;
                 p.DiagRequestOut = 0;
             }
             else p.DiagRequestOut = 1;
@@ -230,7 +232,7 @@ namespace Sybeno.ECRTestApplication.Services
             bool valid = digits.All(char.IsDigit) && long.TryParse(digits, out amount) && amount > 0;
             var now = DateTime.Now;
             t.MessageNumberOut = random.Next(1, 10000).ToString("D4");
-            t.TransactionStatusOut = pedAddress == null ? "5" : valid ? "0" : "1";
+            t.TransactionStatusOut = !Linked() ? "5" : valid ? "0" : "1";
             t.EntryMethodOut = "3";
             t.AcquirerMerchantIDOut = "000000012345";
             t.TerminalIdentifierOut = "PED00001";
@@ -267,7 +269,7 @@ namespace Sybeno.ECRTestApplication.Services
 
         public void CheckTransactionEligibility()
         {
-            _TransactionEligibilityPublisher.DiagRequestOut = (short)(pedAddress == null ? 1 : 0);
+            _TransactionEligibilityPublisher.DiagRequestOut = (short)(Linked() ? 0 : 1);
             Raise(OnTransactionEligibilityOutput);
         }
 
