@@ -30,7 +30,11 @@ namespace Tests
             return d;
         }
 
-        static string Result(TempDir d, string name) => File.ReadAllText(d[@"C:\TaltavioPinPad\" + name]);
+        static string Result(TempDir d, string name)
+        {
+            Assert.True(File.Exists(d[@"C:\TaltavioPinPad\" + name]), output);
+            return File.ReadAllText(d[@"C:\TaltavioPinPad\" + name]);
+        }
 
         [Fact]
         public void AnAuthorisedSaleWritesAutTheRecordAndPrintsTheReceipt()
@@ -38,7 +42,6 @@ namespace Tests
             var started = DateTime.Now.AddSeconds(-1);
             using (var d = Pay("127.0.0.1", "12,50PLN"))
             {
-                Assert.True(File.Exists(d[@"C:\TaltavioPinPad\aut.ini"]), output);
                 Assert.EndsWith("Authorised" + Environment.NewLine, Result(d, "aut.ini"));
                 Assert.False(File.Exists(d[@"C:\TaltavioPinPad\blad.ini"]));
                 var record = Result(d, "paragon1.txt");
@@ -48,10 +51,12 @@ namespace Tests
                 Assert.Contains("Waluta: PLN", record);
                 Assert.Single(Directory.GetFiles(d["home"]), f => f.Contains(@"posdata\LogiPinPad"));
 
+                // CUPS prints the jobs in turn, so the receipt may wait behind others.
                 string printed = "";
-                for (int i = 0; i < 100 && !printed.Contains(code); i++)
+                for (int i = 0; i < 120 && !printed.Contains(code); i++)
                 {
-                    System.Threading.Thread.Sleep(100);
+                    System.Threading.Thread.Sleep(500);
+                    printed = "";
                     foreach (var pdf in new DirectoryInfo(PrintedFolder).GetFiles("*.pdf").Where(f => f.LastWriteTime >= started))
                     {
                         var text = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf.FullName + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });

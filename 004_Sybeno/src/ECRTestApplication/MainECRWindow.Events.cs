@@ -12,12 +12,19 @@ namespace ECRTestApplication
     {
         #region PED event handlers
 
-        // The PED raises its events on worker threads, so each handler hands its method to the UI thread;
-        // once the window has closed there is nothing left to show.
+        private readonly Thread watekOkna = Thread.CurrentThread;
+
+        // The PED raises its events on worker threads, so each handler hands its method to the UI thread
+        // and waits for it; once the window has closed there is nothing left to show. The call is queued
+        // with BeginInvoke: Mono's Invoke runs it on the calling thread once Load has recreated the handle.
         private void PokazWynik(MethodInvoker metoda)
         {
-            if (IsHandleCreated && !IsDisposed)
-                Invoke(metoda);
+            if (!IsHandleCreated || IsDisposed)
+                return;
+            if (Thread.CurrentThread == watekOkna)
+                metoda();
+            else
+                EndInvoke(BeginInvoke(metoda));
         }
 
         private void OnCheckEligibilityResult(object sender, EventArgs e) { PokazWynik(() => DisplayDiagRequestResult(_PedServices._TransactionEligibilityPublisher.DiagRequestOut)); }
