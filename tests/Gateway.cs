@@ -22,12 +22,10 @@ namespace Tests
         public GatewayFixture()
         {
             Directory.CreateDirectory(Home);
-            Exec("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.pem -days 3650 -subj /CN=TestCA -addext basicConstraints=critical,CA:TRUE -addext keyUsage=critical,keyCertSign,cRLSign");
-            Exec("openssl", "req -newkey rsa:2048 -nodes -keyout user.key -out user.csr -subj /CN=Jan_Kowalski");
-            Exec("openssl", "x509 -req -in user.csr -CA ca.pem -CAkey ca.key -CAcreateserial -out user.pem -days 3650");
-            Exec("openssl", "x509 -in ca.pem -outform der -out ca.cer");
-            Exec("openssl", "x509 -in user.pem -outform der -out user.cer");
-            Exec("openssl", "pkcs12 -export -in user.pem -inkey user.key -out user.pfx -passout pass:test -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
+            // A CA and a signing certificate made once with openssl (valid to 2056): Mono cannot use every key
+            // openssl makes (for some it finds no private key in the store), and these are checked.
+            foreach (var f in new[] { "ca.cer", "user.cer", "user.pfx", "user.pem" })
+                File.Copy(Path.Combine(Build.Root, "tests", "data", f), Dir[f]);
             Exec("certmgr", "-add -c Trust ca.cer");
             Exec("certmgr", "-add -c My user.cer");
             Exec("certmgr", "-importKey -c -p test My user.pfx");
