@@ -55,7 +55,7 @@ namespace Tests
 
         /// <summary>
         /// Runs BeltaVo from a copy of its build folder whose config points at the gateway and at jpkFolder,
-        /// in work, answering the certificate dialog with Enter as a user would.
+        /// in work, answering the certificate dialog with a click on OK as a user would.
         /// </summary>
         public string RunBeltaVo(TempDir work, string args, string jpkFolder, string publicKey)
         {
