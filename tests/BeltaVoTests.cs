@@ -103,28 +103,23 @@ namespace Tests
         public void StatusWritersRecordTheAnswerTheReceiptAndTheFailure()
         {
             using (var d = new TempDir())
+            using (d.AsWorkingFolder())
             {
-                var cwd = Environment.CurrentDirectory;
-                Environment.CurrentDirectory = d.Path;
-                try
-                {
-                    var status = new Status();
-                    status.ZapiszStatusDoXml(new StatusRequest { Code = 200, Description = "OK", Upo = "<Potwierdzenie/>" }, "a.xml", "ref1");
-                    var record = Xml(d[@"C:\taltavio2us\Upo\a.xml.status"]);
-                    Assert.Equal(new[] { "ref1", "200", "OK" }, record.Descendants().Where(e => !e.HasElements).Select(e => e.Value));
-                    Assert.Equal("<Potwierdzenie/>", File.ReadAllText(d[@"C:\taltavio2us\Upo\_a.xml"]));
+                var status = new Status();
+                status.ZapiszStatusDoXml(new StatusRequest { Code = 200, Description = "OK", Upo = "<Potwierdzenie/>" }, "a.xml", "ref1");
+                var record = Xml(d[@"C:\taltavio2us\Upo\a.xml.status"]);
+                Assert.Equal(new[] { "ref1", "200", "OK" }, record.Descendants().Where(e => !e.HasElements).Select(e => e.Value));
+                Assert.Equal("<Potwierdzenie/>", File.ReadAllText(d[@"C:\taltavio2us\Upo\_a.xml"]));
 
-                    status.ZapiszStatusDoXml(new StatusRequest { Code = 300, Description = "W trakcie", Upo = "" }, "b.xml", "ref2");
-                    Assert.False(File.Exists(d[@"C:\taltavio2us\Upo\_b.xml"]));
+                status.ZapiszStatusDoXml(new StatusRequest { Code = 300, Description = "W trakcie", Upo = "" }, "b.xml", "ref2");
+                Assert.False(File.Exists(d[@"C:\taltavio2us\Upo\_b.xml"]));
 
-                    status.ZapiszStatusDoXml("c.xml", HttpStatusCode.NotFound, "ref3", "brak");
-                    var notFound = Xml(d[@"C:\taltavio2us\Upo\c.xml.status"]);
-                    Assert.Equal(new[] { "ref3", "404", "NotFound", "brak" }, notFound.Descendants().Where(e => !e.HasElements).Select(e => e.Value));
+                status.ZapiszStatusDoXml("c.xml", HttpStatusCode.NotFound, "ref3", "brak");
+                var notFound = Xml(d[@"C:\taltavio2us\Upo\c.xml.status"]);
+                Assert.Equal(new[] { "ref3", "404", "NotFound", "brak" }, notFound.Descendants().Where(e => !e.HasElements).Select(e => e.Value));
 
-                    status.ZapiszBladDoPliku(d["c.blad"], "zepsuty klucz");
-                    Assert.Equal("zepsuty klucz", Xml(d["c.blad"]).Descendants().Single(e => e.Name.LocalName == "Błąd").Value);
-                }
-                finally { Environment.CurrentDirectory = cwd; }
+                status.ZapiszBladDoPliku(d["c.blad"], "zepsuty klucz");
+                Assert.Equal("zepsuty klucz", Xml(d["c.blad"]).Descendants().Single(e => e.Name.LocalName == "Błąd").Value);
             }
         }
     }

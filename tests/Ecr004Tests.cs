@@ -101,10 +101,9 @@ namespace Tests
         public void ClearFormEmptiesItsKindAndTheConversionRateIsShownWithItsExponent()
         {
             using (var d = new TempDir())
+            using (d.AsWorkingFolder())
             {
-                var cwd = Environment.CurrentDirectory;
                 var config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-                Environment.CurrentDirectory = d.Path;
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", d.Path);
                 try
                 {
@@ -136,11 +135,7 @@ namespace Tests
                         }
                     }
                 }
-                finally
-                {
-                    Environment.CurrentDirectory = cwd;
-                    Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-                }
+                finally { Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config); }
             }
         }
     }

@@ -9,28 +9,11 @@ namespace Tests
 {
     /// <summary>002: the receipt status check, from the record BeltaVo wrote, against the gateway stand-in.</summary>
     [Collection("Gateway")]
-    public class Landalor002Tests : IDisposable
+    public class Landalor002Tests : StatusCheckTests
     {
         const string Record = @"c:\taltavio2us\upo\jpk.xml.status";
-        readonly GatewayFixture gateway;
-        readonly TempDir d = new TempDir();
-        readonly string cwd = Environment.CurrentDirectory;
 
-        public Landalor002Tests(GatewayFixture gateway)
-        {
-            this.gateway = gateway;
-            BeltaVo.Properties.Settings.Default["Status"] = gateway.Address + "api/Storage/Status/";
-            File.Copy(Build.Output("002_landalor", "upo.xsl"), d["upo.xsl"]);
-            Environment.CurrentDirectory = d.Path;
-        }
-
-        public void Dispose()
-        {
-            Environment.CurrentDirectory = cwd;
-            d.Dispose();
-        }
-
-        static string Field(string record, string name) => XDocument.Parse(record).Descendants().Single(e => e.Name.LocalName == name).Value;
+        public Landalor002Tests(GatewayFixture gateway) : base(gateway, "002_landalor") { }
 
         [Fact]
         public void WritesTheReceiptAndItsPageForAnAcceptedDocument()

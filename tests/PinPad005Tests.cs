@@ -44,23 +44,18 @@ namespace Tests
         public void SettingsFallBackToTheirDefaultsAndAMissingKeyReadsEmpty()
         {
             using (var d = new TempDir())
+            using (d.AsWorkingFolder())
             {
-                var cwd = Environment.CurrentDirectory;
-                Environment.CurrentDirectory = d.Path;
-                try
+                d.Write(Conf, "; comment\r\n[transaction]\r\n amount1 =  7,00PLN  \r\n[Configuration]\r\nTid=T9\r\n");
+                var dane = new Dane005().Wydaj_Dane_z_pliku();
+                Assert.Equal(new[] { "7,00PLN", "T9", "", "3000", "2000", "", "240" }, dane);
+                using (var ini = new IniFile(Conf))
                 {
-                    d.Write(Conf, "; comment\r\n[transaction]\r\n amount1 =  7,00PLN  \r\n[Configuration]\r\nTid=T9\r\n");
-                    var dane = new Dane005().Wydaj_Dane_z_pliku();
-                    Assert.Equal(new[] { "7,00PLN", "T9", "", "3000", "2000", "", "240" }, dane);
-                    using (var ini = new IniFile(Conf))
-                    {
-                        Assert.Equal("", ini.IniReadValue("Configuration", "Brak"));
-                        Assert.Equal("", ini.IniReadValue("Brak", "Tid"));
-                    }
-                    File.Delete(d[Conf]);
-                    Assert.Equal("Brak_Pliku", new Dane005().Wydaj_Dane_z_pliku()[0]);
+                    Assert.Equal("", ini.IniReadValue("Configuration", "Brak"));
+                    Assert.Equal("", ini.IniReadValue("Brak", "Tid"));
                 }
-                finally { Environment.CurrentDirectory = cwd; }
+                File.Delete(d[Conf]);
+                Assert.Equal("Brak_Pliku", new Dane005().Wydaj_Dane_z_pliku()[0]);
             }
         }
     }

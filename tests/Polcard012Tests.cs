@@ -91,9 +91,8 @@ namespace Tests
         public void FramesCarryTheirLengthAndTlvsAndGetStatusMapsTheTerminalsCodes()
         {
             using (var d = new TempDir())
+            using (d.AsWorkingFolder())
             {
-                var cwd = Environment.CurrentDirectory;
-                Environment.CurrentDirectory = d.Path;
                 var listener = new TcpListener(IPAddress.Loopback, 0);
                 listener.Start();
                 try
@@ -134,11 +133,7 @@ namespace Tests
                     Assert.Equal("Transakcja zakceptowana", Status("|2810000|00|000|0000|654321|"));
                     Assert.Equal("|2810000|00|000|0000|654321|", p.Zwroc_Dane()[1]);
                 }
-                finally
-                {
-                    listener.Stop();
-                    Environment.CurrentDirectory = cwd;
-                }
+                finally { listener.Stop(); }
             }
         }
 

@@ -13,6 +13,16 @@ namespace Tests
         public TempDir() { Directory.CreateDirectory(Path); }
         public string this[string name] => System.IO.Path.Combine(Path, name);
         public string Write(string name, string text) { File.WriteAllText(this[name], text); return this[name]; }
+
+        /// <summary>Makes this the working folder until the result is disposed.</summary>
+        public IDisposable AsWorkingFolder() => new WorkingFolder(Path);
+
+        sealed class WorkingFolder : IDisposable
+        {
+            readonly string previous = Environment.CurrentDirectory;
+            public WorkingFolder(string path) { Environment.CurrentDirectory = path; }
+            public void Dispose() => Environment.CurrentDirectory = previous;
+        }
         public void Dispose() { try { Directory.Delete(Path, true); } catch (IOException) { } }
     }
 

@@ -9,31 +9,16 @@ namespace Tests
 {
     /// <summary>003: the receipt status check through BeltaVo's settings, with the gateway stand-in as http_proxy.</summary>
     [Collection("Gateway")]
-    public class Landalor003Tests : IDisposable
+    public class Landalor003Tests : StatusCheckTests
     {
         const string Record = @"C:\taltavio2us\Upo\jpk.xml.status";
-        readonly GatewayFixture gateway;
-        readonly TempDir d = new TempDir();
-        readonly string cwd = Environment.CurrentDirectory;
 
-        public Landalor003Tests(GatewayFixture gateway)
+        public Landalor003Tests(GatewayFixture gateway) : base(gateway, "003_landalor")
         {
-            this.gateway = gateway;
             // The connection check reads http://www.google.com, which the gateway answers as the proxy.
             Environment.SetEnvironmentVariable("http_proxy", gateway.Address);
             Environment.SetEnvironmentVariable("no_proxy", "127.0.0.1");
-            BeltaVo.Properties.Settings.Default["Status"] = gateway.Address + "api/Storage/Status/";
-            File.Copy(Build.Output("003_landalor", "upo.xsl"), d["upo.xsl"]);
-            Environment.CurrentDirectory = d.Path;
         }
-
-        public void Dispose()
-        {
-            Environment.CurrentDirectory = cwd;
-            d.Dispose();
-        }
-
-        static string Field(string record, string name) => XDocument.Parse(record).Descendants().Single(e => e.Name.LocalName == name).Value;
 
         [Fact]
         public void WritesTheReceiptAndItsPageForAnAcceptedDocument()
