@@ -11,24 +11,7 @@ namespace Tests
     [Collection("Gateway")]
     public class Landalor002Tests : StatusCheckTests
     {
-        const string Record = @"c:\taltavio2us\upo\jpk.xml.status";
-
-        public Landalor002Tests(GatewayFixture gateway) : base(gateway, "002_landalor") { }
-
-        [Fact]
-        public void WritesTheReceiptAndItsPageForAnAcceptedDocument()
-        {
-            var record = gateway.SentRecord();
-            d.Write(Record, record);
-            Upo.SprawdzStatus("jpk.xml");
-
-            var upo = File.ReadAllText(d[@"c:\taltavio2us\upo\jpk.xml.upo"]);
-            Assert.Contains(Field(record, "refId"), upo);
-            Assert.Contains("<NazwaPliku>jpk.xml</NazwaPliku>", upo);
-            var page = File.ReadAllText(d[@"c:\taltavio2us\upo\jpk.xml.html"]);
-            Assert.Contains("Urzędowe Poświadczenie Odbioru", page);
-            Assert.Contains(Field(record, "refId"), page);
-        }
+        public Landalor002Tests(GatewayFixture gateway) : base(gateway, "002_landalor", @"c:\taltavio2us\upo\") { }
 
         [Fact]
         public void AnotherCodeRefreshesOnlyTheRecordAndAMissingRecordOrRefIdIsReported()

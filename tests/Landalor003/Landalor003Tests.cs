@@ -11,28 +11,11 @@ namespace Tests
     [Collection("Gateway")]
     public class Landalor003Tests : StatusCheckTests
     {
-        const string Record = @"C:\taltavio2us\Upo\jpk.xml.status";
-
-        public Landalor003Tests(GatewayFixture gateway) : base(gateway, "003_landalor")
+        public Landalor003Tests(GatewayFixture gateway) : base(gateway, "003_landalor", @"C:\taltavio2us\Upo\")
         {
             // The connection check reads http://www.google.com, which the gateway answers as the proxy.
             Environment.SetEnvironmentVariable("http_proxy", gateway.Address);
             Environment.SetEnvironmentVariable("no_proxy", "127.0.0.1");
-        }
-
-        [Fact]
-        public void WritesTheReceiptAndItsPageForAnAcceptedDocument()
-        {
-            var record = gateway.SentRecord();
-            d.Write(Record, record);
-            Upo.SprawdzStatus("jpk.xml");
-
-            var upo = File.ReadAllText(d[@"C:\taltavio2us\Upo\jpk.xml.upo"]);
-            Assert.Contains(Field(record, "refId"), upo);
-            Assert.Contains("<NazwaPliku>jpk.xml</NazwaPliku>", upo);
-            var page = File.ReadAllText(d[@"C:\taltavio2us\Upo\jpk.xml.html"]);
-            Assert.Contains("Urzędowe Poświadczenie Odbioru", page);
-            Assert.Contains(Field(record, "refId"), page);
         }
 
         [Fact]
