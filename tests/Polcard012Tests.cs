@@ -84,7 +84,12 @@ namespace Tests
         public void ARefundToCardSendsItsOwnFrame()
         {
             using (var d = new TempDir())
+            {
                 Assert.Contains("<- |2811111|20|000|000000000500|", Pay(d, port => Conf(port, "12,50PLN", "5,00PLN")));
+                // An accepted refund is recorded as such in blad.ini, not as a payment.
+                Assert.EndsWith("Zwrot na kartę zakceptowany" + Environment.NewLine, Result(d, "blad.ini"));
+                Assert.False(File.Exists(d[@"C:\TaltavioPinPad\aut.ini"]));
+            }
         }
 
         [Fact]

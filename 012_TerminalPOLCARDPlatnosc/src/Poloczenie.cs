@@ -495,9 +495,9 @@ namespace Terminal_POLCARD_Platnosc
                         switch (a1)
                         {
                             case "0000": 
-                                if (status == "Zwrot na kartę")
+                                if (kwota_plik_do_zwrotu_na_karte != "")
                                 {
-                                    status = status + " zakceptowany";
+                                    status = "Zwrot na kartę zakceptowany";
                                     Dane_Transakcji[1] = "Błąd";
                                     receiveCompleted = true;
                                 }

@@ -12,7 +12,8 @@ namespace XadesNetLib.Utils.Certificates
         {
             var x509Store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             x509Store.Open(OpenFlags.ReadOnly);
-            try { return x509Store.Certificates; }
+            // A copy: under Mono, Close() empties the store's own collection.
+            try { return new X509Certificate2Collection(x509Store.Certificates); }
             finally { x509Store.Close(); }
         }
     }
