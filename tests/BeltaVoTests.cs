@@ -44,11 +44,16 @@ namespace Tests
                 var request = Xml(Path.Combine(gateway.Dir["gw"], refId, "InitUpload.xml"));
                 Assert.Equal("a-000.xml.zip", request.Descendants(Mf + "FileSignature").Single().Element(Mf + "FileName").Value);
                 Assert.Equal("JPK", request.Root.Element(Mf + "DocumentType").Value);
+                // The XAdES properties name the signature they qualify by its id.
+                var signature = request.Root.Elements().Single(e => e.Name.LocalName == "Signature");
+                Assert.NotEmpty((string)signature.Attribute("Id"));
+                var target = (string)signature.Descendants().Single(e => e.Name.LocalName == "QualifyingProperties").Attribute("Target");
+                Assert.Equal("#" + (string)signature.Attribute("Id"), target);
             }
         }
 
         [Fact]
-        public void ARefusedUploadLeavesNiewyslaneAndTheBladRecord()
+        public void ARefusedUploadOrAFailedArchivingLeavesNiewyslaneAndTheBladRecord()
         {
             using (var d = new TempDir())
             {
@@ -62,6 +67,19 @@ namespace Tests
                 var blad = Xml(d[@"C:\taltavio2us\b.blad"]);
                 Assert.Equal("400", blad.Descendants().Single(e => e.Name.LocalName == "Status").Value);
                 Assert.Contains("Nie można odszyfrować klucza AES", blad.Descendants().Single(e => e.Name.LocalName == "Opis").Value);
+            }
+            using (var d = new TempDir())
+            {
+                // The upload is accepted, but the archive already holds the file's names for the next minutes.
+                Directory.CreateDirectory(d["jpk"]);
+                d.Write("jpk/c.xml", Jpk);
+                for (int s = 0; s < 300; s++)
+                    d.Write(@"C:\taltavio2us\Archiwum\c." + DateTime.Now.AddSeconds(s).ToString("ddMMyyHHmmss"), "");
+                gateway.RunBeltaVo(d, "JPK", d["jpk"], gateway.Pem);
+
+                Assert.False(File.Exists(d["jpk/c.xml"]));
+                Assert.True(File.Exists(d["jpk/c.niewyslane"]));
+                Assert.True(File.Exists(d["jpk/c.blad"]));
             }
         }
 

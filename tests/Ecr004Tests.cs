@@ -98,7 +98,7 @@ namespace Tests
             typeof(MainECRWindow).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
 
         [Fact]
-        public void ClearFormEmptiesItsKindAndTheConversionRateIsShownWithItsExponent()
+        public void ClearFormEmptiesItsKindAndTheConversionRateIsShownWithItsExponentAndAnUnreadableStatusIsAnError()
         {
             using (var d = new TempDir())
             using (d.AsWorkingFolder())
@@ -122,6 +122,16 @@ namespace Tests
                         Assert.Equal("", ((TextBox)Member(form, "textBox")).Text);
                         form.WrtText.Close();
                     }
+                    // A status the terminal leaves empty does not keep the box's earlier "Authorised".
+                    using (var form = new MainECRWindow())
+                    {
+                        typeof(MainECRWindow).GetField("_PedServices", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, new PedServices());
+                        ((TextBox)Member(form, "TB_DoTxnResp_TransactionStatus")).Text = "Authorised";
+                        File.Delete(d[@"C:\TaltavioPinPad\aut.ini"]);
+                        Call(form, "DisplayDoTransactionResult");
+                        Assert.False(File.Exists(d[@"C:\TaltavioPinPad\aut.ini"]));
+                        Assert.True(File.Exists(d[@"C:\TaltavioPinPad\blad.ini"]));
+                    }
                     foreach (var (rate, exponent, shown) in new[] { ("45", 4, "0,0045"), ("1234", 4, "0,1234"), ("12345", 2, "123,45") })
                     {
                         using (var form = new MainECRWindow())
@@ -129,7 +139,11 @@ namespace Tests
                             var services = new PedServices();
                             services._TransactionPublisher.ConversionRateOut = rate;
                             services._TransactionPublisher.FXExponentAppliedOut = exponent;
+                            services._SettlementPublisher.ConversionRateOut = rate;
+                            services._SettlementPublisher.FXExponentAppliedOut = exponent;
                             typeof(MainECRWindow).GetField("_PedServices", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, services);
+                            Call(form, "DisplaySettlementRecord");
+                            Assert.Equal(shown, ((TextBox)Member(form, "TB_DoTxnResp_ConversionRate")).Text);
                             Call(form, "DisplayDoTransactionResult");
                             Assert.Equal(shown, ((TextBox)Member(form, "TB_DoTxnResp_ConversionRate")).Text);
                         }

@@ -16,10 +16,10 @@ namespace Tests
         static string Job(TempDir d, string nr) => d[@"\AXEL\mail" + nr];
 
         // Line order as MailsC reads the job file; Send's parameters take them as the code maps them.
-        static void WriteJob(TempDir d, string nr, int port, string to, string attachment)
+        static void WriteJob(TempDir d, string nr, int port, string to, string attachment, string ssl = "0")
         {
             var lines = new[] { "x", "user", "pass", port.ToString(), "127.0.0.1", "from@example.com", to, "Zażółć temat", "nip",
-                attachment, "0", "1", "UTF-8", "cc@example.com", "bcc@example.com", "po dostarczeniu", "wysoki",
+                attachment, ssl, "1", "UTF-8", "cc@example.com", "bcc@example.com", "po dostarczeniu", "wysoki",
                 "reply@example.com", "sender@example.com", "Treść <b>raz</b>", "dwa" };
             File.WriteAllText(Job(d, nr) + ".txt", string.Join("\r\n", lines) + "\r\n", Encoding.GetEncoding("Windows-1250"));
         }
@@ -42,6 +42,10 @@ namespace Tests
                     WriteJob(d, "7", port, "to@example.com", d["att.txt"]);
                     RunMails(d, "7");
                     Assert.Equal(Environment.NewLine, File.ReadAllText(Job(d, "7") + ".out"));
+                    // With SSL asked for, a server without it is refused.
+                    WriteJob(d, "8", port, "ssl@example.com", "", "1");
+                    RunMails(d, "8");
+                    Assert.Contains("secure connections", File.ReadAllText(Job(d, "8") + ".out"));
                 }
                 finally { smtp.Kill(); }
                 var mail = smtp.StandardOutput.ReadToEnd();
@@ -55,6 +59,7 @@ namespace Tests
                 Assert.Contains("text/html; charset=utf-8", mail);
                 Assert.Contains("filename=att.txt", mail);
                 Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("zalacznik")), mail);
+                Assert.DoesNotContain("ssl@example.com", mail);
             }
         }
 

@@ -50,8 +50,7 @@ namespace BeltaVo
 
             try
             {
-                // signatureId is never assigned here, so the id stays null; the XAdES target then
-                // points at "#" alone.
+                // The XAdES target points at the signature through its id.
                 xadesSignedXml.Signature.Id = signatureId;
 
                 // Utwórz signed properties
@@ -77,7 +76,7 @@ namespace BeltaVo
         string issuerName;
         string digestMethod;
         string digestValue;
-        string signatureId;
+        string signatureId = "Signature";
 
         /// <summary>
         /// If the chain does not build, Certificate is set to null and no signing key is set, so

@@ -186,8 +186,6 @@ namespace BeltaVo
                         var tmp = System.IO.Directory.CreateDirectory(Properties.Settings.Default.Archiwum);
                     }
                
-                    //nastąpi tutaj wy jątek jeżli w trakcie wysyłania rekordu nastąpi problem
-                    sendSuccess = true;
                     // Przeniesienie pliku do folderu archiwalnego
                     string date = System.DateTime.Now.ToString("ddMMyyHHmmss");
 
@@ -195,6 +193,8 @@ namespace BeltaVo
                     // The archived file takes the timestamp as its extension, e.g. a.130524101500,
                     // so repeated sends do not clash.
                     File.Move(path, Path.ChangeExtension(wholePath, String.Format(".{0}", date)));
+                    //nastąpi tutaj wy jątek jeżli w trakcie wysyłania rekordu nastąpi problem
+                    sendSuccess = true;
 
                     // kazanie web serwisowi by odesłał status
                     clientRest.Status(init.ReferenceNumber, System.IO.Path.GetFileName(JPKFile));

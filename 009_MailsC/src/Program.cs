@@ -71,6 +71,7 @@ namespace MailsC
                     // Each line's position decides its meaning: lines 1–19 are fixed header fields
                     // and every later line is body text. A missing or extra line shifts every
                     // field after it.
+                    using (file)
                     while (file.Peek() >= 0)
                     {
                         i++;
@@ -88,9 +89,9 @@ namespace MailsC
                             case 3: Temat = text;
                                 break;
 
-                            // int.Parse throws on an empty or non-numeric port line. The outer
-                            // catch then writes the error to the .log file, and no .out file is
-                            // written.
+                            // int.Parse throws on an empty or non-numeric port line. The job file
+                            // is closed, the outer catch writes the error to the .log file, and no
+                            // .out file is written.
                             case 4: smtpport = int.Parse(text);
                                 Console.WriteLine(text);
                                 break;
@@ -352,6 +353,7 @@ namespace MailsC
                 client.Port = smtpport;
                 client.Host = smtphost;
                 client.EnableSsl = ssl;
+                using (message1)
                 client.Send(message1);
             message1 = null;
             client = null;

@@ -22,6 +22,7 @@ namespace Wellalor {
         {
             //ścieżka i nazwa pliku walidowanego
             fileName = args[0];
+            validation = true;
 
             try
             {
@@ -77,14 +78,15 @@ namespace Wellalor {
 
                 // Validation errors go to ValidationCallBack instead of throwing, so reading
                 // continues and every error is collected.
-                XmlReader reader = XmlReader.Create(fileName, settings);
+                using (XmlReader reader = XmlReader.Create(fileName, settings))
+                {
+                    // Walidacja
 
-                // Walidacja
+                    while (reader.Read()) { }
+                }
 
-                while (reader.Read()) { }
-
-                // validation is static and only ever set false, never reset to true, so after one
-                // failed call every later call in the same process skips the success marker.
+                // validation is reset to true at the start of each call, so only this file's
+                // errors decide the success marker.
                 if (validation == true) { File.AppendAllText(plikHTML, "Plik został zwalidowany poprawnie"); }
 
                 return null;

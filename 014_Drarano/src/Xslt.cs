@@ -21,7 +21,7 @@ namespace Drarano
                 inputXml = args[1];
                 xsltFile = args[2];
 
-                outputFile = inputXml.Replace(".xml", ".html");
+                outputFile = Path.ChangeExtension(inputXml, ".html");
 
 
                 if (args.Length > 3)
@@ -30,7 +30,7 @@ namespace Drarano
                 }
                 else
                 {
-                    outputFile = inputXml.Replace(".xml", ".html");
+                    outputFile = Path.ChangeExtension(inputXml, ".html");
                 }
 
                 try
@@ -92,7 +92,7 @@ namespace Drarano
         private static string TransformXMLToHTML(string inputXml, string xsltString)
         {
 
-            XsltSettings settings = new XsltSettings(true, true); //enableDocumentFunction=true, enableScript=true 
+            XsltSettings settings = new XsltSettings(false, false); //enableDocumentFunction=false, enableScript=false
             XmlUrlResolver resolver = new XmlUrlResolver();
 
             XslCompiledTransform transform = new XslCompiledTransform();

@@ -24,8 +24,8 @@ namespace ECRTestApplication
             Operacje_na_znakach operacje = new Operacje_na_znakach();
              try
              {
-                 // Int16.Parse throws on an empty or non-numeric status. The exception is only
-                 // written to the console and the status box keeps its previous text, which is
+                 // Int16.Parse throws on an empty or non-numeric status. The exception is
+                 // written to the console and the status box shows the raw status, which is
                  // then written to the log and the record.
                  TB_DoTxnResp_TransactionStatus.Text = ECRUtil.Util.GetTransactionStatusString(Int16.Parse(_PedServices._TransactionPublisher.TransactionStatusOut));
              
@@ -33,6 +33,7 @@ namespace ECRTestApplication
             catch (Exception e)
              {
                 Console.WriteLine(e.Message);
+                TB_DoTxnResp_TransactionStatus.Text = _PedServices._TransactionPublisher.TransactionStatusOut;
              }
 
             // One log file per day, for example LogiPinPad05.03.2024.txt. The "yyy" format still
@@ -259,8 +260,8 @@ namespace ECRTestApplication
             
             String lastTxnStatus = _PedServices._GetLastTxnDataPublisher.TransactionStatusOut;
             // The authorised-or-failed decision compares the displayed status text with the exact
-            // string "Authorised". If status parsing failed above, the box keeps its earlier text
-            // and that text decides the branch.
+            // string "Authorised". If status parsing failed above, the box holds the raw status,
+            // which is never "Authorised" here.
             if (TB_DoTxnResp_TransactionStatus.Text == "Authorised")
             {
                 PlikAutoryzacji();
@@ -306,9 +307,8 @@ namespace ECRTestApplication
 			//Show conversion rate and FX exponent applied ...
 			if (_PedServices._SettlementPublisher.ConversionRateOut.Length != 0)
 			{
-				// Only the case where the rate is shorter than the exponent is formatted here.
-				// Rates whose length is equal to or longer than the exponent leave the box as
-				// cleared.
+				// The same three cases as for a transaction: padded, a leading "0," or a comma
+				// exponent places from the right.
 				if (_PedServices._SettlementPublisher.ConversionRateOut.Length < _PedServices._SettlementPublisher.FXExponentAppliedOut)
 				{
 					int padding = _PedServices._SettlementPublisher.FXExponentAppliedOut - _PedServices._SettlementPublisher.ConversionRateOut.Length;
@@ -319,6 +319,14 @@ namespace ECRTestApplication
 					}
 					convString = convString.Insert(0, "0,");
 					TB_DoTxnResp_ConversionRate.Text = convString;
+				}
+				else if (_PedServices._SettlementPublisher.ConversionRateOut.Length == _PedServices._SettlementPublisher.FXExponentAppliedOut)
+				{
+					TB_DoTxnResp_ConversionRate.Text = _PedServices._SettlementPublisher.ConversionRateOut.Insert(0, "0,");
+				}
+				else
+				{
+					TB_DoTxnResp_ConversionRate.Text = _PedServices._SettlementPublisher.ConversionRateOut.Insert(_PedServices._SettlementPublisher.ConversionRateOut.Length - _PedServices._SettlementPublisher.FXExponentAppliedOut, ",");
 				}
 			}
 		}

@@ -283,6 +283,7 @@ namespace ECRTestApplication
 				{
 					_PedServices._PartialAuthorisationPublisher.PartialAuthStatusIn = 1;
 				}
+				dlg.Dispose();
 
 				// The status is stored on the publisher before the thread starts, because
 				// SetPartialAuthStatus runs on that thread. A new send starts only if none is
@@ -314,6 +315,7 @@ namespace ECRTestApplication
             {
                 _PedServices._AVSRejectionPublisher.AVSRejectionStatusIn = 1;
             }
+            dlg.Dispose();
 
 			// Same single-sender rule as for partial authorisation: the status is set first, and a
 			// new thread starts only when the previous one has finished.

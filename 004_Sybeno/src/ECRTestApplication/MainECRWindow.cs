@@ -517,11 +517,11 @@ namespace ECRTestApplication
                 }
                 else
                 {
-                    // With no terminal address, the error routine runs before Close. The rest of
-                    // this method still executes after Close returns, so the certificate check
-                    // below is still evaluated.
+                    // With no terminal address, the error routine runs before Close, and the rest
+                    // of this method is skipped.
                     PlikBledu();
                     Close();
+                    return;
                 }
                 if (TB_PathOfSSLCertificate.Text != "")
                 {

@@ -45,7 +45,7 @@ namespace SyveTec
                 if (!dane[2].Equals(""))
                 {
                     // Convert throws on a non-numeric value or one above 65535. The catch below
-                    // then ends Load without writing a result file.
+                    // then writes the error to the "blad" file.
                     ushort port = Convert.ToUInt16(dane[3]);
                     uint timeout = Convert.ToUInt32(dane[4]);
                     string ip = dane[2];
@@ -100,7 +100,7 @@ namespace SyveTec
             }
             catch (Exception ex)
             {
-
+                wdt1.Create_File("blad", ex.Message);
             }
         }
 
@@ -192,6 +192,10 @@ namespace SyveTec
                 Wyświetl("Sprawdzam status płatności");
                 esWrap.ecr_transactionResult transactionResult;
                 status = esWrap.ES_readTransactionResult(out transactionResult);
+                // A result that could not be read is taken from the terminal's last transaction,
+                // as for an operation left unfinished.
+                if (status != esWrap.ecr_status.ECR_OK)
+                    transactionResult = emergencyProcedureForTransaction(false) ? esWrap.ecr_transactionResult.RESULT_TRANS_ACCEPTED : esWrap.ecr_transactionResult.RESULT_NO_CONNECTION;
                 if (transactionResult == esWrap.ecr_transactionResult.RESULT_TRANS_ACCEPTED)
                 {
                     Wyświetl("Zapłacone");

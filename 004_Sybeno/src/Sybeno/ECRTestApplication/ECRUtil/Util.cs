@@ -796,7 +796,7 @@ namespace Sybeno.ECRTestApplication.ECRUtil
                                 pos += PROTOCOL_TLV_LENGTH_SIZE;
                                 Size = Size - (PROTOCOL_TLV_TAG_SIZE + PROTOCOL_TLV_LENGTH_SIZE);
 
-                                if (string.Compare(Length.ToString(), "0") != 0)
+                                if (BitConverter.ToInt32(Length, 0) != 0)
                                 {
                                     // Copies everything after offset 16, which is avail - 16
                                     // bytes, to the start of Value. For avail 28 that is 12 bytes,
