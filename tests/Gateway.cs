@@ -118,7 +118,7 @@ namespace Tests
             return record;
         }
 
-        static string Xdotool(string args)
+        internal static string Xdotool(string args)
         {
             using (var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true }))
             {

@@ -29,10 +29,10 @@ namespace Tests
 
             Assert.Equal(@"Plik c:\taltavio2us\upo\brak.xml.status nie istnieje", Upo.SprawdzStatus("brak.xml"));
 
-            // Without a refId the gateway is asked for "błąd", which it does not know: the 404 is reported.
+            // Without a refId the gateway is not asked: the record's lack is reported and the record stays.
             d.Write(@"c:\taltavio2us\upo\bez.xml.status", "<Envelope><Status>200</Status><StatusOpis>OK</StatusOpis></Envelope>");
             BeltaVo.Properties.Settings.Default["Status"] = gateway.Address + "api/Storage/Status/";
-            Assert.Contains("404", Upo.SprawdzStatus("bez.xml"));
+            Assert.Equal(@"Plik c:\taltavio2us\upo\bez.xml.status nie zawiera numeru referencyjnego", Upo.SprawdzStatus("bez.xml"));
             Assert.Equal("200", Field(File.ReadAllText(d[@"c:\taltavio2us\upo\bez.xml.status"]), "Status"));
         }
     }

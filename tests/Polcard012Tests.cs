@@ -60,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ARefusalAnUnreachableTerminalOrNoConfigurationWritesBlad()
+        public void ARefusalOrNoConfigurationWritesBlad()
         {
             using (var d = new TempDir())
             {
@@ -70,13 +70,41 @@ namespace Tests
             }
             using (var d = new TempDir())
             {
-                Pay(d, port => Conf(port, "12,50PLN"), terminal: false);
-                Assert.EndsWith("Brak połączenia" + Environment.NewLine, Result(d, "blad.ini"));
-            }
-            using (var d = new TempDir())
-            {
                 Pay(d, null, terminal: false);
                 Assert.EndsWith("Brak pliku konfiguracyjnego" + Environment.NewLine, Result(d, "blad.ini"));
+            }
+        }
+
+        [Fact]
+        public void AnUnreachableTerminalWritesBladAndLeavesTheRetryButtonWhichPaysOnceItAnswers()
+        {
+            using (var d = new TempDir())
+            {
+                var port = Build.FreePort();
+                d.Write(@"c:\TaltavioPinPad\ECRConf.ini", Conf(port, "12,50PLN"));
+                var exe = Build.Output("012_TerminalPOLCARDPlatnosc", "Terminal_POLCARD_Platnosc.exe");
+                var program = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { WorkingDirectory = d.Path, UseShellExecute = false });
+                Process stub = null;
+                try
+                {
+                    string retry = "";
+                    for (int i = 0; i < 300 && retry == ""; i++) { Thread.Sleep(100); retry = GatewayFixture.Xdotool("search --onlyvisible --name ^Pon"); }
+                    Assert.EndsWith("Brak połączenia" + Environment.NewLine, Result(d, "blad.ini"));
+                    Assert.False(program.HasExited);
+
+                    stub = Process.Start(new ProcessStartInfo("mono", "\"" + Build.Output("PolcardTerminal", "PolcardTerminal.exe") + "\" 127.0.0.1 " + port)
+                        { UseShellExecute = false, RedirectStandardOutput = true });
+                    for (int i = 0; i < 100 && !Listening(port); i++) Thread.Sleep(100);
+                    GatewayFixture.Xdotool("mousemove --window " + retry.Split('\n').Last() + " 10 10 click 1");
+                    for (int i = 0; i < 300 && !File.Exists(d[@"C:\TaltavioPinPad\aut.ini"]); i++) Thread.Sleep(100);
+                    Assert.EndsWith("Transakcja zakceptowana" + Environment.NewLine, Result(d, "aut.ini"));
+                    Assert.False(File.Exists(d[@"C:\TaltavioPinPad\blad.ini"]));
+                }
+                finally
+                {
+                    if (!program.HasExited) program.Kill();
+                    stub?.Kill();
+                }
             }
         }
 
@@ -131,12 +159,30 @@ namespace Tests
                     }
                     Assert.Equal("Czekam na autoryzację 1234", Status("|2821000|x|1234|"));
                     Assert.Equal("Transakcja została anulowana", Status("|2810000|00|000|4407|"));
-                    Assert.Equal("Odmowa(2810000)", Status("|2810000|00|000|4400|"));
+                    Assert.Equal("Odmowa(4400)", Status("|2810000|00|000|4400|"));
                     Assert.Equal("Zadzwoń do Polcard", Status("|ZADZWONPOLCARD+48225153000|"));
                     Assert.Equal("Transakcja zakceptowana", Status("|ZGODAKODAUT|ab12|"));
                     Assert.Equal("AB12", p.Zwroc_Dane()[1]);
                     Assert.Equal("Transakcja zakceptowana", Status("|2810000|00|000|0000|654321|"));
                     Assert.Equal("|2810000|00|000|0000|654321|", p.Zwroc_Dane()[1]);
+                }
+                finally { listener.Stop(); }
+
+                // The status question's length byte counts its nine bytes.
+                listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                try
+                {
+                    var p = new Poloczenie("", "", "127.0.0.1", "", ((IPEndPoint)listener.LocalEndpoint).Port, "", "", "");
+                    var accept = listener.AcceptTcpClientAsync();
+                    var ask = new Thread(() => p.Zapytanie());
+                    ask.Start();
+                    var terminal = accept.Result.GetStream();
+                    var frame = new byte[64];
+                    var length = terminal.Read(frame, 0, frame.Length);
+                    Assert.Equal(new byte[] { 0, 9 }.Concat(Encoding.ASCII.GetBytes("|2821311|")), frame.Take(length));
+                    Send(terminal, "|2840000|0|||T1");
+                    ask.Join();
                 }
                 finally { listener.Stop(); }
             }

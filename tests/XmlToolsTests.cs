@@ -31,11 +31,17 @@ namespace Tests
                 Assert.Contains("'y'", errors);
                 Assert.False(File.Exists(d["bad.OKxsd"]));
                 Assert.Contains("not closed", File.ReadAllText(d["mal.bladXSD"]));
+
+                // Within one process, a failed file does not keep a later valid one from its marker.
+                File.Delete(d["ok.OKxsd"]);
+                global::Wellalor.Xsd.Waliduj(new[] { d["bad.xml"], d["a.xsd"] });
+                global::Wellalor.Xsd.Waliduj(new[] { d["ok.xml"], d["a.xsd"] });
+                Assert.Equal("Plik został zwalidowany poprawnie", File.ReadAllText(d["ok.OKxsd"]));
             }
         }
 
         [Fact]
-        public void Validation007KeepsOnlyTheLastError()
+        public void Validation007WritesEveryError()
         {
             using (var d = new TempDir())
             {
@@ -49,7 +55,7 @@ namespace Tests
                 Assert.Equal("Plik został zwalidowany poprawnie", File.ReadAllText(d["ok.OKxsd"]));
                 var error = File.ReadAllText(d["bad.bladXSD"]);
                 Assert.Contains("'y'", error);
-                Assert.DoesNotContain("'x'", error);
+                Assert.Contains("'x'", error);
                 Assert.False(File.Exists(d["bad.OKxsd"]));
                 Assert.Contains("not closed", File.ReadAllText(d["mal.bladXSD"]));
             }
@@ -71,6 +77,19 @@ namespace Tests
                 // The fourth argument names the output, which need not exist yet.
                 Build.Run(d.Path, exe, "t1 in.xml style.xsl out.html");
                 Assert.Contains("n=2", File.ReadAllText(d["out.html"]));
+
+                // Without it the output takes the input's name with .html, whatever the case of .xml.
+                d.Write("up.XML", "<r><n>1</n></r>");
+                Build.Run(d.Path, exe, "t1 up.XML style.xsl");
+                Assert.Contains("n=1", File.ReadAllText(d["up.html"]));
+                Assert.Equal("<r><n>1</n></r>", File.ReadAllText(d["up.XML"]));
+
+                // The stylesheet may not read other files.
+                d.Write("inny.xml", "<e>INNY</e>");
+                d.Write("doc.xsl", "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'>" +
+                                   "<xsl:template match='/'><p><xsl:value-of select=\"document('" + d["inny.xml"] + "')/e\"/></p></xsl:template></xsl:stylesheet>");
+                Assert.Contains("XslTransformException", Drarano.Xslt.Waliduj(new[] { "t1", d["in.xml"], d["doc.xsl"], d["doc.html"] }));
+                Assert.False(File.Exists(d["doc.html"]));
             }
         }
 

@@ -51,7 +51,8 @@ namespace landalor
             var documentXml = XDocument.Load(file);
  
             var refId = PobierzRefId(documentXml);
-
+            if (refId == "błąd")
+                return "Plik " + file + " nie zawiera numeru referencyjnego";
 
 
             zapisz_do_temp(refId.ToString());
@@ -227,10 +228,10 @@ namespace landalor
            
 
             // A null or empty body deserializes to null, which makes the Description log line
-            // throw.
+            // throw; an answer without a description is logged as an empty line.
             StatusRequest status_1 = JsonConvert.DeserializeObject<StatusRequest>(HTTP2.odpowiedz);
 
-            zapisz_do_temp(status_1.Description.ToString());
+            zapisz_do_temp(status_1.Description);
             zapisz_do_temp(status_1.Code.ToString());
 
 

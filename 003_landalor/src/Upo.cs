@@ -32,7 +32,8 @@ namespace landalor
                 var documentXml = XDocument.Load(file);
 
                 var refId = PobierzRefId(documentXml);
-                
+                if (refId == "błąd")
+                    return $"Plik {file} nie zawiera numeru referencyjnego";
 
                 if (SprawdzPolaczenieInternetowe())
                 {
@@ -102,8 +103,8 @@ namespace landalor
         }
 
         /// <summary>
-        /// With no refId element, or more than one, the catch returns "błąd", which is then sent as
-        /// the reference number.
+        /// With no refId element, or more than one, the catch returns "błąd", which the caller
+        /// reports instead of querying the server.
         /// </summary>
         private static string PobierzRefId(XDocument documentXml)
         {

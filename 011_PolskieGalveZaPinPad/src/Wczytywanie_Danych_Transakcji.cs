@@ -44,13 +44,15 @@ namespace Polskie_GalveZa_Pin_Pad
         {
             try
             {
-                StreamWriter sw = new StreamWriter(String.Format("C:\\TaltavioPinPad\\{0}.ini", operacja));
-                // DateTime.Today prints a midnight time, so the line holds the date twice, then
-                // the current time.
-                sw.WriteLine("Data:{0} {1}", DateTime.Today, DateTime.Now);
-                sw.WriteLine(opis);
-                sw.Flush();
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(String.Format("C:\\TaltavioPinPad\\{0}.ini", operacja)))
+                {
+                    // DateTime.Today prints a midnight time, so the line holds the date twice, then
+                    // the current time.
+                    sw.WriteLine("Data:{0} {1}", DateTime.Today, DateTime.Now);
+                    sw.WriteLine(opis);
+                    sw.Flush();
+                    sw.Close();
+                }
             }
             catch
             {
@@ -98,11 +100,13 @@ namespace Polskie_GalveZa_Pin_Pad
         {
             try
             {
-                StreamWriter sw = new StreamWriter(@"C:\TaltavioPinPad\DaneTransakcji.txt");
-                sw.WriteLine("TID:{0}", dane[0]);
-                sw.WriteLine("Kod Autoryzujący:{0}", dane[1]);
-                sw.Flush();
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(@"C:\TaltavioPinPad\DaneTransakcji.txt"))
+                {
+                    sw.WriteLine("TID:{0}", dane[0]);
+                    sw.WriteLine("Kod Autoryzujący:{0}", dane[1]);
+                    sw.Flush();
+                    sw.Close();
+                }
             }
             catch
             {

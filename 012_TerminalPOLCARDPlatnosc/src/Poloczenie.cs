@@ -522,7 +522,7 @@ namespace Terminal_POLCARD_Platnosc
                             case "4502":
                             case "4600":
                             case "4601":
-                                status = "Odmowa(" + kod_dan + ")";
+                                status = "Odmowa(" + a1 + ")";
                                 Dane_Transakcji[1] = "Błąd";
                                 receiveCompleted = true;
                                 break;
@@ -654,7 +654,7 @@ namespace Terminal_POLCARD_Platnosc
         public void Zapytanie()
         {
             clientSocket.Connect(ip_plik, port);
-            sendBuffer = new byte[] { 0x00, 0x0F, 0x7C,0x32, 0x38, 0x32, 0x31, 0x33, 0x31, 0x31,0x7C, };
+            sendBuffer = new byte[] { 0x00, 0x09, 0x7C,0x32, 0x38, 0x32, 0x31, 0x33, 0x31, 0x31,0x7C, };
             clientSocket.Send(sendBuffer);
             clear_recBuffer();
             clientSocket.Receive(recBuffer);

@@ -63,7 +63,7 @@ namespace Terminal_POLCARD_Platnosc
                 {
                     if (dane[i] == 0)
                     {
-                        uzyskane = (uzyskane.Substring(0, i-1));
+                        uzyskane = (uzyskane.Substring(0, i));
                         break;
                     }
                 }

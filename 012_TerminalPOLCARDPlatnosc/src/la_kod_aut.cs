@@ -100,7 +100,7 @@ namespace Terminal_POLCARD_Platnosc
                             // that does not start with that text ends the loop.
                             if (!(Info_Status + "                                       ").Substring(0, "Czekam na autoryzację".Length).Equals("Czekam na autoryzację"))
                             {
-                                if (Info_Status.Equals("Transakcja zakceptowana"))
+                                if (Info_Status == "Transakcja zakceptowana")
                                 {
                                     Czas_Oczek = 0.00;
                                 }
@@ -129,14 +129,16 @@ namespace Terminal_POLCARD_Platnosc
                     // status shown. Otherwise the returned data is saved.
                     if (Wydaj_Dane[1] == null) { dt1.Błąd("Brak kodu aktoryzacji," + this.Text); } else { dt1.ZapiszDane(Wydaj_Dane); }
                     z1.Zapiszs("koniec sesji");
-                    Environment.Exit(1);
+                    // A final status has started the close timer, which shows it, the TID and the
+                    // code until the form closes; without one the process ends here.
+                    if (!timer1.Enabled) Environment.Exit(1);
 
                 }
                 else
                 {
+                    // The matching TextChanged case records the error and shows the retry button,
+                    // and the form stays open for it.
                     this.Text = "Brak połączenia";
-                    dt1.Błąd(this.Text);
-                    Environment.Exit(1);
                 }
             }
             else

@@ -11,6 +11,7 @@ namespace Wellalor
         public static String Waliduj(String[] args)
         {
             bool error;
+            string bledy = "";
             // args must hold at least two paths; these reads sit outside the try, so a shorter
             // array throws to the caller.
             string file = args[0];
@@ -25,9 +26,9 @@ namespace Wellalor
                 error = false;
                 file1.Validate(schemas, (o, e) =>
                 {
-                    // Runs once per validation error and overwrites the file each time, so only
-                    // the last message remains.
-                    File.WriteAllText(Path.ChangeExtension(file, ".bladXSD"), e.Message);
+                    // Runs once per validation error and rewrites the file with every message so far.
+                    bledy += e.Message + "\n";
+                    File.WriteAllText(Path.ChangeExtension(file, ".bladXSD"), bledy);
                     error = true;
                 });
                 if (error == false)

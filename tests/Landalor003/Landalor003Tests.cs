@@ -21,12 +21,12 @@ namespace Tests
         [Fact]
         public void AnUnknownReferenceRefreshesOnlyTheRecordAndAMissingRecordIsReported()
         {
-            // Without a refId the gateway is asked for "błąd" and answers its error status, which is recorded.
-            d.Write(Record, "<Envelope><Status>200</Status><StatusOpis>OK</StatusOpis></Envelope>");
+            // The gateway does not know the reference and answers its error status, which is recorded.
+            d.Write(Record, "<Envelope><refId>nieznany</refId><Status>200</Status><StatusOpis>OK</StatusOpis></Envelope>");
             Assert.Null(Upo.SprawdzStatus("jpk.xml"));
             var record = File.ReadAllText(d[Record]);
             Assert.Equal("404", Field(record, "Status"));
-            Assert.Contains("błąd", Field(record, "StatusOpis"));
+            Assert.Contains("nieznany", Field(record, "StatusOpis"));
             Assert.False(File.Exists(d[@"C:\taltavio2us\Upo\jpk.xml.upo"]));
 
             Assert.Equal(@"Plik C:\taltavio2us\Upo\brak.xml.status nie istnieje", Upo.SprawdzStatus("brak.xml"));
