@@ -35,7 +35,6 @@ namespace ECRTestApplication
             TB_GLTD_Amount1.Text = _PedServices._GetLastTxnDataPublisher.Amount1Out;
             TB_GLTD_Amount1Label.Text = _PedServices._GetLastTxnDataPublisher.Amount1LabelOut;
             TB_GLTD_CommercialCode.Text = _PedServices._GetLastTxnDataPublisher.CommercialCodeOut;
-            TB_GLTD_CommercialCode.Text = _PedServices._GetLastTxnDataPublisher.CommercialCodeOut;
             TB_GLTD_SuspectedFraudIndicator.Text = _PedServices._GetLastTxnDataPublisher.SuspectedFraudIndicatorOut.ToString();
 
             //DoTransaction Response

@@ -258,7 +258,6 @@ namespace ECRTestApplication
            
             Wydruk();
             
-            String lastTxnStatus = _PedServices._GetLastTxnDataPublisher.TransactionStatusOut;
             // The authorised-or-failed decision compares the displayed status text with the exact
             // string "Authorised". If status parsing failed above, the box holds the raw status,
             // which is never "Authorised" here.
@@ -303,7 +302,7 @@ namespace ECRTestApplication
 		{
 			// The settlement fields are cleared first so that values from a previously selected
 			// record never remain visible.
-			ClearForm(4);
+			ClearForm(SETTLEMENT_RECORD_OUTPUT);
 			//Show conversion rate and FX exponent applied ...
 			if (_PedServices._SettlementPublisher.ConversionRateOut.Length != 0)
 			{

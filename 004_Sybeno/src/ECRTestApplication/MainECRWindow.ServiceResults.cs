@@ -193,7 +193,7 @@ namespace ECRTestApplication
 			// thread is still alive, so this branch never starts a second one alongside it.
 			if(result != DialogResult.OK && (SetVoiceReferralThread==null || SetVoiceReferralThread.IsAlive == false))
 			{
-				ClearForm(0);
+				ClearForm(DIAG_REQUEST_OUTPUT);
 				// The authorisation code and status 0 are set on the publisher before the thread
 				// is created, so they are in place when it runs. The code is whatever is in
 				// TB_VoiceRefAuthCode at that moment, including an empty string.
@@ -253,8 +253,8 @@ namespace ECRTestApplication
 		/// </summary>
 		private void DCCQuotationResult()
 		{
-			ClearForm(0);
-			ClearForm(18);
+			ClearForm(DIAG_REQUEST_OUTPUT);
+			ClearForm(DCC_QUOTATION_OUTPUT);
 			TB_DCCQuot_MerchantName.Text = _PedServices._DCCQuotationPublisher.MerchantNameOut;
 			TB_DCCQuot_ReferenceRateProvider.Text = _PedServices._DCCQuotationPublisher.ReferenceRateProviderOut;
       // Markup and commission are scaled by the terminal currency exponent, and the conversion
@@ -558,7 +558,7 @@ namespace ECRTestApplication
 			// The style is applied to the selection before the text is inserted, so the new line
 			// takes this font, colour and alignment. Setting it after the insert would style only
 			// the caret for the next line.
-			TB_DoPrintJob.SelectionFont = new Font(this._PedServices._DoPrintJobPublisher._PrintingFontStyle._FontName,(float)this._PedServices._DoPrintJobPublisher._PrintingFontStyle._FontSize,this._PedServices._DoPrintJobPublisher._PrintingFontStyle._FontStyle);
+			TB_DoPrintJob.SelectionFont = new Font(this._PedServices._DoPrintJobPublisher._PrintingFontStyle._FontName,this._PedServices._DoPrintJobPublisher._PrintingFontStyle._FontSize,this._PedServices._DoPrintJobPublisher._PrintingFontStyle._FontStyle);
 			TB_DoPrintJob.SelectionColor = _PedServices._DoPrintJobPublisher._PrintingFontStyle._FontColor;
 			TB_DoPrintJob.SelectionAlignment = _PedServices._DoPrintJobPublisher._PrintingFontStyle._HorizontalAlignment;
 
