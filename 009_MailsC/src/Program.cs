@@ -13,21 +13,21 @@ namespace MailsC
             int i =0;
             string folder="";
             string nr="";
+            string pierwszaLinia="";
+            string smtpuser="";
+            string smtppass="";
+            int smtpport=0;
+            string smtphost="";
             string odkogo="";
             string dokogo="";
             string Temat="";
-            int smtpport=0;
-            string smtphost="";
-            string smtpuser="";
-            string smtppass="";
-            string Plik="";
             string tekst = "";
 
-            string b = "";
-            string f = "";
+            string NIP = "";
+            string Plik = "";
             bool ssl = false;
-            bool html = false;
             bool utf = false;
+            bool html = false;
             string dw = "";
             string udw = "";
 
@@ -78,15 +78,15 @@ namespace MailsC
                         string text = file.ReadLine();
                         switch (i)
                         {
-                            case 1: odkogo = text;
+                            case 1: pierwszaLinia = text;
                                 Console.WriteLine(text);
                                 break;
 
-                            case 2: dokogo = text;
+                            case 2: smtpuser = text;
                                 Console.WriteLine(text);
                                 break;
 
-                            case 3: Temat = text;
+                            case 3: smtppass = text;
                                 break;
 
                             // int.Parse throws on an empty or non-numeric port line. The job file
@@ -99,23 +99,23 @@ namespace MailsC
                             case 5: smtphost = text;
                                 Console.WriteLine(text);
                                 break;
-                            case 6: smtpuser = text;
+                            case 6: odkogo = text;
                                 Console.WriteLine(text);
                                 break;
 
-                            case 7: smtppass = text;
+                            case 7: dokogo = text;
                                 Console.WriteLine(text);
                                 break;
 
-                            case 8: Plik = text;
+                            case 8: Temat = text;
                                 Console.WriteLine(text);
                                 break;
 
-                            case 9: b = text;
+                            case 9: NIP = text;
                                 Console.WriteLine(text);
                                 break;
 
-                            case 10: f = text;
+                            case 10: Plik = text;
                                 Console.WriteLine(text);
                                 break;
 
@@ -123,11 +123,11 @@ namespace MailsC
                                 Console.WriteLine(text);
                                 break;
 
-                            case 12: utf = text == "1";
+                            case 12: html = text == "1";
                                 Console.WriteLine(text);
                                 break;
 
-                            case 13: html = text.ToUpper().Equals("UTF-8");
+                            case 13: utf = text.ToUpper().Equals("UTF-8");
                                 Console.WriteLine(text);
                                 break;
 
@@ -169,7 +169,7 @@ namespace MailsC
 
                     // Send never throws. It returns an empty string on success or the exception
                     // text on failure.
-                    wynik = Send(dokogo, Temat, smtpport, smtphost, smtpuser, smtppass, Plik, tekst, b, f, ssl, utf, html, dw, udw, deliveryNotificationOptions_, priority_, replyTo_, sender_);
+                    wynik = Send(smtpuser, smtppass, smtpport, smtphost, odkogo, dokogo, Temat, tekst, NIP, Plik, ssl, html, utf, dw, udw, deliveryNotificationOptions_, priority_, replyTo_, sender_);
                     Console.WriteLine("ok:" + wynik);
                     // A .out file holding one empty line means the mail was sent. A .out file
                     // holding the prefixed text below means the send failed.
@@ -184,7 +184,6 @@ namespace MailsC
                     if (System.IO.File.Exists(folder + "mail.dbg"))
                     { Console.ReadLine();
                         }
-                   string filex = folder + @"mail" + nr + ".out";
                      using (System.IO.StreamWriter fileo = System.IO.File.AppendText(folder + @"mail" + nr + ".out"))
                         {   fileo.WriteLine("bB\x0005d:" + wynik);
                     }
@@ -236,7 +235,6 @@ namespace MailsC
 
            
 
-            message1 = new System.Net.Mail.MailMessage();
             message1.From = new System.Net.Mail.MailAddress(odkogo);
 
             Console.WriteLine("from:" +odkogo);
@@ -355,8 +353,6 @@ namespace MailsC
                 client.EnableSsl = ssl;
                 using (message1)
                 client.Send(message1);
-            message1 = null;
-            client = null;
                 Console.WriteLine("Wysłałem:" + Temat);
                 return "";
             }
