@@ -159,12 +159,12 @@ namespace Terminal_POLCARD_Platnosc
                 string t11 = addtlv("1C11", tlv_wersja);
                 string t12 = addtlv("1C12", "2019/09/19 12:43:00");
                 string t19 = addtlv("1C19", "0047401");
-                string fuenlegnth = t10 + t11 + t12 + t19;
+                string tlv = t10 + t11 + t12 + t19;
                 // For example, TLVs totalling 100 hex characters are sent as "0100".
-                string len = fuenlegnth.Length.ToString();
+                string len = tlv.Length.ToString();
                 AppendSpecifiedBytes(ref sendBuffer, Encoding.ASCII.GetBytes(setlen(len,4)));
                 AppendSpecifiedByte(ref sendBuffer, 0x7C);
-                AppendSpecifiedBytes(ref sendBuffer, Encoding.ASCII.GetBytes(fuenlegnth));
+                AppendSpecifiedBytes(ref sendBuffer, Encoding.ASCII.GetBytes(tlv));
                 AppendSpecifiedByte(ref sendBuffer, 0x7C);
                 // Body length is everything after the two header bytes. Above 255, Convert.ToByte
                 // throws OverflowException, which lands in the catch before anything is sent.
@@ -186,7 +186,7 @@ namespace Terminal_POLCARD_Platnosc
             catch (Exception ex)
             {
                 output = "błąd";
-                StatusOstOperacji = "Błąd:" + ex.Message.ToString();
+                StatusOstOperacji = "Błąd:" + ex.Message;
             }
             finally
             {
@@ -216,7 +216,7 @@ namespace Terminal_POLCARD_Platnosc
             }
             catch (Exception ex)
             {
-                StatusOstOperacji = "Błąd:" + ex.Message.ToString();
+                StatusOstOperacji = "Błąd:" + ex.Message;
             }
             finally
             {
@@ -246,7 +246,7 @@ namespace Terminal_POLCARD_Platnosc
             }
             catch (Exception ex)
             {
-                StatusOstOperacji = "Błąd:" + ex.Message.ToString();
+                StatusOstOperacji = "Błąd:" + ex.Message;
             }
             finally
             {
@@ -273,7 +273,7 @@ namespace Terminal_POLCARD_Platnosc
             }
             catch (Exception ex)
             {
-                StatusOstOperacji = "Błąd:" + ex.Message.ToString();
+                StatusOstOperacji = "Błąd:" + ex.Message;
             }
             finally
             {
@@ -296,7 +296,7 @@ namespace Terminal_POLCARD_Platnosc
                 // which setlen pads to "000000001250".
                 kwota_plik = kwota_plik.Replace(",", "");
                 kwota_plik = kwota_plik.Replace("PLN", "");
-                if (kwota_plik_cash_back!="" && kwota_plik_cash_back!="")
+                if (kwota_plik_cash_back!="")
                 {
                     kwota_plik_cash_back = kwota_plik_cash_back.Replace(",", "");
                     kwota_plik_cash_back = kwota_plik_cash_back.Replace("PLN", "");
@@ -350,7 +350,7 @@ namespace Terminal_POLCARD_Platnosc
             }
             catch (Exception ex)
             {
-                StatusOstOperacji = "Błąd:" + ex.Message.ToString();
+                StatusOstOperacji = "Błąd:" + ex.Message;
             }
             finally
             {
@@ -385,7 +385,7 @@ namespace Terminal_POLCARD_Platnosc
             }
             catch (Exception ex)
             {
-                StatusOstOperacji = "Błąd:" + ex.Message.ToString();
+                StatusOstOperacji = "Błąd:" + ex.Message;
             }
             finally
             {
@@ -468,7 +468,7 @@ namespace Terminal_POLCARD_Platnosc
             try
             {
                 x = 1;
-                bufor_out_str = ASCII(recBuffer); ;
+                bufor_out_str = ASCII(recBuffer);
                 x = 2;
                 z1.Zapisz(recBuffer);
                 x = 3;
@@ -699,7 +699,7 @@ namespace Terminal_POLCARD_Platnosc
         {
             int[] iArray = new int[b1.Length];
             for (int i = 0; i < recBuffer.Length; i++)
-                iArray[i] = int.Parse(recBuffer[i].ToString());
+                iArray[i] = recBuffer[i];
             char[] ArraAS = iArray.Select(x => (char)x).ToArray();
             var text = new string(ArraAS);
             return text.Remove(0, 2).Replace("\0","").Replace("|2840000|0|||","");
@@ -711,13 +711,13 @@ namespace Terminal_POLCARD_Platnosc
         {
             int[] iArray = new int[b1.Length];
             for (int i = 0; i < recBuffer.Length; i++)
-                iArray[i] = int.Parse(recBuffer[i].ToString());
+                iArray[i] = recBuffer[i];
             char[] ArraAS = iArray.Select(x => (char)x).ToArray();
             var text = new string(ArraAS);
-            return text.ToString();
+            return text;
         }
         #endregion
-        #region Desiner
+        #region Designer
         private void InitializeComponent()
         {
             this.SuspendLayout();

@@ -19,7 +19,7 @@ namespace Terminal_POLCARD_Platnosc
         /// </summary>
         public string[] Wydaj_Dane_z_pliku()
         {
-            string[] a = new string[9]; ;
+            string[] a = new string[9];
             try
             {
                 StatusOstOperacji = "";
@@ -45,7 +45,7 @@ namespace Terminal_POLCARD_Platnosc
             }
             catch (Exception ex)
             {
-                StatusOstOperacji = "Błąd:" + ex.Message.ToString();
+                StatusOstOperacji = "Błąd:" + ex.Message;
             }
             finally
             {

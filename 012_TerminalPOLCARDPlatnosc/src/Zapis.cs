@@ -78,7 +78,7 @@ namespace Terminal_POLCARD_Platnosc
             }
             catch (Exception ex)
             {
-                StatusOstOperacji = "Błąd:" + ex.Message.ToString();
+                StatusOstOperacji = "Błąd:" + ex.Message;
             }
             finally
             {

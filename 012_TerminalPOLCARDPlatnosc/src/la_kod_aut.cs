@@ -39,17 +39,17 @@ namespace Terminal_POLCARD_Platnosc
         private void Form1_Shown(object sender, EventArgs e)
         {
             // "Brak_Pliku" in the first element means there is no settings file. The other indexes
-            // are: 1 mode, 2 IP, 3 port, 4 currency, 5 address port, 6 amount, 7 reference, 8
-            // command.
+            // are: 1 amount, 2 IP, 3 cash-back amount, 4 refund amount, 5 port, 6 version, 7
+            // version date, 8 response type, which also selects a command.
             if (wdt1.Wydaj_Dane_z_pliku()[0] != "Brak_Pliku")
             {
-                string tryb= wdt1.Wydaj_Dane_z_pliku()[1];
-                string Port = wdt1.Wydaj_Dane_z_pliku()[3];
+                string Kwota= wdt1.Wydaj_Dane_z_pliku()[1];
+                string Kwota_CashBack = wdt1.Wydaj_Dane_z_pliku()[3];
                 string IP = wdt1.Wydaj_Dane_z_pliku()[2];
-                string Waluta = wdt1.Wydaj_Dane_z_pliku()[4];
+                string Kwota_Zwrotu = wdt1.Wydaj_Dane_z_pliku()[4];
                 string Adress_Port = wdt1.Wydaj_Dane_z_pliku()[5];
-                string Kwota = wdt1.Wydaj_Dane_z_pliku()[6];
-                string Nr_ref= wdt1.Wydaj_Dane_z_pliku()[7];
+                string Wersja = wdt1.Wydaj_Dane_z_pliku()[6];
+                string Data_Wersji= wdt1.Wydaj_Dane_z_pliku()[7];
                 string Komenda = wdt1.Wydaj_Dane_z_pliku()[8];
 
                 // An empty or non-numeric port falls back to 8282, e.g. "" or "abc" gives 8282 and
@@ -60,7 +60,7 @@ namespace Terminal_POLCARD_Platnosc
 
 
                 z1.Zapiszs("Próbuję łaczyć do:"+ IP+ ":"+ Adress_Port_Int);
-                p1 = new Poloczenie(tryb, Port, IP, Waluta, Adress_Port_Int, Kwota, Nr_ref, Komenda);
+                p1 = new Poloczenie(Kwota, Kwota_CashBack, IP, Kwota_Zwrotu, Adress_Port_Int, Wersja, Data_Wersji, Komenda);
                 string Info=p1.Polacz();
                 if (Komenda.Equals("5"))
                 {
@@ -100,14 +100,7 @@ namespace Terminal_POLCARD_Platnosc
                             // that does not start with that text ends the loop.
                             if (!(Info_Status + "                                       ").Substring(0, "Czekam na autoryzację".Length).Equals("Czekam na autoryzację"))
                             {
-                                if (Info_Status == "Transakcja zakceptowana")
-                                {
-                                    Czas_Oczek = 0.00;
-                                }
-                                else
-                                {
-                                    Czas_Oczek = 0.00;
-                                }
+                                Czas_Oczek = 0.00;
                             }
                             // Setting Text raises Form1_TextChanged, which colours the box,
                             // records the outcome and may start the close timer. The handler fires
