@@ -88,7 +88,7 @@ namespace Tests
                 d.Write("inny.xml", "<e>INNY</e>");
                 d.Write("doc.xsl", "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'>" +
                                    "<xsl:template match='/'><p><xsl:value-of select=\"document('" + d["inny.xml"] + "')/e\"/></p></xsl:template></xsl:stylesheet>");
-                Assert.Contains("XslTransformException", Drarano.Xslt.Waliduj(new[] { "t1", d["in.xml"], d["doc.xsl"], d["doc.html"] }));
+                Assert.Contains("XslTransformException", Drarano.Xslt.Przeksztalc(new[] { "t1", d["in.xml"], d["doc.xsl"], d["doc.html"] }));
                 Assert.False(File.Exists(d["doc.html"]));
             }
         }
@@ -101,7 +101,7 @@ namespace Tests
                 d.Write("in.xml", "<r/>");
                 d.Write("style.xsl", "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:template match='/'><p>t0</p></xsl:template></xsl:stylesheet>");
                 // This Mono cannot open a document, so the opening's failure is the answer.
-                var answer = Drarano.Xslt.Waliduj(new[] { "t0", d["in.xml"], d["style.xsl"] });
+                var answer = Drarano.Xslt.Przeksztalc(new[] { "t0", d["in.xml"], d["style.xsl"] });
                 Assert.Contains("Win32Exception", answer);
                 Assert.Contains("<p>t0</p>", File.ReadAllText(d["in.html"]));
                 Assert.Equal("Przeksztalcono plik \nTryb z wywołaniem\n", File.ReadAllText(d["in.OKxslt"]));

@@ -28,8 +28,8 @@ namespace Drarano
                 }
             }
             
-            var error = Xslt.Waliduj(args);
-            // A null result means validation passed.
+            var error = Xslt.Przeksztalc(args);
+            // A null result means the transform ran or its error was written to a file.
             if (error != null)
             {
                 MessageBox.Show(error, "Błąd");

@@ -26,20 +26,20 @@ namespace Wellalor {
 
             try
             {
-                string plikHTML = Path.ChangeExtension(fileName, ".OKxsd");
+                string plikOK = Path.ChangeExtension(fileName, ".OKxsd");
                 // Loading first makes a malformed file throw XmlException before any schema work,
                 // so its message lands in the .bladXSD file instead of the returned text.
                 XDocument.Load(fileName, LoadOptions.None);
-                string jaki = Path.ChangeExtension(fileName, ".bladXSD");
+                string plikBledu = Path.ChangeExtension(fileName, ".bladXSD");
                 // Existing result files are emptied rather than deleted because both are written
                 // by appending; without this, messages from earlier runs would remain.
-                if (File.Exists(jaki))
+                if (File.Exists(plikBledu))
                 {
-                    File.WriteAllText(jaki, "");
+                    File.WriteAllText(plikBledu, "");
                 }
-                if (File.Exists(plikHTML))
+                if (File.Exists(plikOK))
                 {
-                    File.WriteAllText(plikHTML, "");
+                    File.WriteAllText(plikOK, "");
                 }
                 XmlSchemaSet sc = new XmlSchemaSet();
 
@@ -48,12 +48,12 @@ namespace Wellalor {
                 {
                     for (int i = 1; i < args.Length; i++)
                     {
-                        var schemaDoc1 = XDocument.Load(args[i]);
+                        var schemaDoc = XDocument.Load(args[i]);
 
 
                         // Schemas are added with a null target namespace, so each one's own
                         // targetNamespace is used.
-                        sc.Add(null, XmlReader.Create(new StringReader(schemaDoc1.ToString())));
+                        sc.Add(null, XmlReader.Create(new StringReader(schemaDoc.ToString())));
 
                     }
 
@@ -87,7 +87,7 @@ namespace Wellalor {
 
                 // validation is reset to true at the start of each call, so only this file's
                 // errors decide the success marker.
-                if (validation == true) { File.AppendAllText(plikHTML, "Plik został zwalidowany poprawnie"); }
+                if (validation == true) { File.AppendAllText(plikOK, "Plik został zwalidowany poprawnie"); }
 
                 return null;
             }

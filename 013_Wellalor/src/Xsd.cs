@@ -18,13 +18,13 @@ namespace Wellalor
             string schemaFile = args[1];
             try
             {
-                XDocument file1 = XDocument.Load(file, LoadOptions.None);
-                XDocument file2 = XDocument.Load(schemaFile);
+                XDocument xml = XDocument.Load(file, LoadOptions.None);
+                XDocument xsd = XDocument.Load(schemaFile);
                 XmlSchemaSet schemas = new XmlSchemaSet();
                 // A null namespace takes the target namespace from the schema itself.
-                schemas.Add(null, XmlReader.Create(new StringReader(file2.ToString())));
+                schemas.Add(null, XmlReader.Create(new StringReader(xsd.ToString())));
                 error = false;
-                file1.Validate(schemas, (o, e) =>
+                xml.Validate(schemas, (o, e) =>
                 {
                     // Runs once per validation error and rewrites the file with every message so far.
                     bledy += e.Message + "\n";

@@ -8,7 +8,7 @@ namespace Drarano
 {
     public class Xslt
     {
-        public static string Waliduj(string[] args)
+        public static string Przeksztalc(string[] args)
         {
 
 
@@ -20,8 +20,6 @@ namespace Drarano
                 tryb = args[0];
                 inputXml = args[1];
                 xsltFile = args[2];
-
-                outputFile = Path.ChangeExtension(inputXml, ".html");
 
 
                 if (args.Length > 3)
