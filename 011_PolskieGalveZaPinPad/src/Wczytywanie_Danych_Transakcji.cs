@@ -7,8 +7,8 @@ namespace Polskie_GalveZa_Pin_Pad
 {
     class Wczytywanie_Danych_Transakcji
     {
-        String sciezka_aut = String.Format("C:\\TaltavioPinPad\\aut.ini");
-        String sciezka_blad = String.Format("C:\\TaltavioPinPad\\blad.ini");
+        String sciezka_aut = "C:\\TaltavioPinPad\\aut.ini";
+        String sciezka_blad = "C:\\TaltavioPinPad\\blad.ini";
 
         /// <summary>
         /// Removes result files from a previous run so a stale outcome is not read as the current
@@ -70,7 +70,7 @@ namespace Polskie_GalveZa_Pin_Pad
 
             try
             {
-                String sciezka = String.Format("C:\\TaltavioPinPad\\ECRConf.ini");
+                String sciezka = "C:\\TaltavioPinPad\\ECRConf.ini";
                 if (!File.Exists(sciezka))
                 {
                     dane[0] = "Brak_Pliku";

@@ -49,8 +49,8 @@ namespace SyveTec
                     ushort port = Convert.ToUInt16(dane[3]);
                     uint timeout = Convert.ToUInt32(dane[4]);
                     string ip = dane[2];
-                    esWrap.ecr_status status1 = esWrap.ES_setTcpIpLink(ip, port, timeout);
-                    if(status1 != esWrap.ecr_status.ECR_OK)
+                    esWrap.ecr_status status = esWrap.ES_setTcpIpLink(ip, port, timeout);
+                    if(status != esWrap.ecr_status.ECR_OK)
                     {
                         wdt1.Create_File("blad", "problem z polaczeniem na ip:" + dane[2] + ":" + dane[3]);
                         return;
@@ -58,11 +58,11 @@ namespace SyveTec
                 }
                 else
                 {
-                    esWrap.ecr_status status2 = esWrap.ES_setSerialLink(dane[5],
+                    esWrap.ecr_status status = esWrap.ES_setSerialLink(dane[5],
                                     esWrap.comm_SerialDataMode.SERIAL_COM_8N1,
                                     esWrap.comm_SerialBaudrate.SERIAL_COM_BR_115200,
                                     10000);
-                    if (status2 != esWrap.ecr_status.ECR_OK)
+                    if (status != esWrap.ecr_status.ECR_OK)
                     {
                         wdt1.Create_File("blad", "problem z polaczeniem na comm:" + dane[5]);
                         return;

@@ -45,14 +45,14 @@ namespace SyveTec
         public string[] Wydaj_Dane_z_pliku()
         {
             string[] array = new string[7];
-            string text = string.Format("C:\\TaltavioPinPad\\ECRConf.ini", new object[0]);
-            if (!File.Exists(text))
+            string sciezka = "C:\\TaltavioPinPad\\ECRConf.ini";
+            if (!File.Exists(sciezka))
             {
                 array[0] = "Brak_Pliku";
             }
             else
             {
-                using (IniFile iniFile = new IniFile(text))
+                using (IniFile iniFile = new IniFile(sciezka))
                 {
                     array[0] = iniFile.IniReadValue("Transaction", "Amount1");
                     array[1] = iniFile.IniReadValue("Configuration", "Tid");
@@ -78,8 +78,8 @@ namespace SyveTec
             return array;
         }
 
-        private string sciezka_aut = string.Format("C:\\TaltavioPinPad\\aut.ini", new object[0]);
+        private string sciezka_aut = "C:\\TaltavioPinPad\\aut.ini";
 
-        private string sciezka_blad = string.Format("C:\\TaltavioPinPad\\blad.ini", new object[0]);
+        private string sciezka_blad = "C:\\TaltavioPinPad\\blad.ini";
     }
 }
