@@ -41,8 +41,7 @@ namespace BeltaVo
             AddReference(xmlToSign);
             addCertificate();
             addXades();
-            var sign = Sign();
-            return sign;
+            return Sign();
         }
 
         public void addXades()
@@ -111,7 +110,6 @@ namespace BeltaVo
                     issuerSerial = Certificate.SerialNumber;
 
                     AddCertificateInfoToSignature();
-                    issuerSerial = Certificate.SerialNumber;
                     issuerName = Certificate.IssuerName.Name;
                     digestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
                     digestValue = Certificate.Thumbprint;
@@ -215,8 +213,6 @@ namespace BeltaVo
                     true));
 
             XmlElement mainDocumentNode = envelopedSignatureXmlDocument.DocumentElement;
-
-            SignatureStandard standard = xadesSignedXml.SignatureStandard;
 
             XmlDocument retVal = new XmlDocument
             {

@@ -44,7 +44,7 @@ namespace BeltaVo
         /// already be Base64, as the attributes declare.
         /// </summary>
         public XDocument UtworzXmlZadania(string encryptionKey, SystemCode systemCode, string fileName, string  hashXml,
-            string fileXmlLenght, List<AES256> listAES26, string IV_Value, string documentType)
+            string fileXmlLenght, List<AES256> listAES256, string IV_Value, string documentType)
         {
             XNamespace aw = "http://e-dokumenty.mf.gov.pl";
             return new XDocument(
@@ -67,7 +67,7 @@ namespace BeltaVo
                             new XAttribute("algorithm", "SHA-256"), new XAttribute("encoding", "Base64")
                         ),
                         new XElement(aw + "FileSignatureList",
-                        new XAttribute("filesNumber",listAES26.Count),
+                        new XAttribute("filesNumber",listAES256.Count),
                         new XElement(aw+"Packaging",
                             new XElement(aw + "SplitZip", new XAttribute("type", "split"), new XAttribute("mode", "zip"))
                         ),
@@ -75,7 +75,7 @@ namespace BeltaVo
                             new XElement(aw + "AES",new XAttribute("size", "256"), new XAttribute("block","16"), new XAttribute("mode", "CBC"),new XAttribute("padding", "PKCS#7"),
                             new XElement(aw + "IV", IV_Value, new XAttribute("bytes", "16"), new XAttribute("encoding", "Base64")))
                         ),
-                        FileSignature(listAES26))
+                        FileSignature(listAES256))
                     )
                 )
                 )
@@ -105,11 +105,11 @@ namespace BeltaVo
         /// Ordinal numbers start at 1 and follow the list order, which must match the order of the
         /// parts.
         /// </summary>
-        private List<IEnumerable<XElement>> FileSignature(List<AES256> listAES26)
+        private List<IEnumerable<XElement>> FileSignature(List<AES256> listAES256)
         {
             List<IEnumerable<XElement>> list = new List<IEnumerable<XElement>>();
             int i = 1;
-            foreach (var item in listAES26)
+            foreach (var item in listAES256)
             {
                 XNamespace aw = "http://e-dokumenty.mf.gov.pl";
                 XDocument xml = new XDocument(new XElement(aw + "FileSignature",

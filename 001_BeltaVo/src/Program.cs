@@ -11,7 +11,7 @@ namespace BeltaVo
 {
     class Program
     {
-        static Cryptography cryptografy;
+        static Cryptography cryptography;
         static PrepareDocument document;
         static ElectronicSignature signature;
         static ConnectionToRestService clientRest;
@@ -41,7 +41,7 @@ namespace BeltaVo
                 }
             }
 
-            cryptografy = new Cryptography();
+            cryptography = new Cryptography();
             document = new PrepareDocument();
             signature = new ElectronicSignature();
             //klient RestApi
@@ -82,15 +82,15 @@ namespace BeltaVo
         {
             XDocument xml = XDocument.Load(fileName);
 
-            var descndenst = xml.Descendants().Where(p => p.Name.LocalName == "KodFormularza").Select(p => p).Attributes();
+            var attributes = xml.Descendants().Where(p => p.Name.LocalName == "KodFormularza").Attributes();
 
-            var attributes = descndenst.Where(p => p.Name == "kodSystemowy").Select(p => p.Value).First();
+            var code = attributes.Where(p => p.Name == "kodSystemowy").Select(p => p.Value).First();
 
-            var version = descndenst.Where(p => p.Name == "wersjaSchemy").Select(p => p.Value).First();
+            var version = attributes.Where(p => p.Name == "wersjaSchemy").Select(p => p.Value).First();
 
             var value = xml.Descendants().Where(p => p.Name.LocalName == "KodFormularza").Select(p => p.Value).First();
 
-            return new SystemCode() { Value = value, Code = attributes, SchemaVersion = version };
+            return new SystemCode() { Value = value, Code = code, SchemaVersion = version };
         }
 
         private static XmlDocument DoXmlDocument(XDocument xDocument)
@@ -121,21 +121,21 @@ namespace BeltaVo
                  path = JPKFile;
                 
                 // kompresja i zaszyfrowanie pliku
-                var skrot = cryptografy.UtworzSkrotSHA256(JPKFile);
-                var per = document.Skompresuj(JPKFile);
+                var skrot = cryptography.UtworzSkrotSHA256(JPKFile);
+                var compressed = document.Skompresuj(JPKFile);
 
                 List<byte[]> listBytes;
                 // Compressed data over 60 MiB (62,914,560 bytes) is split into parts of at most
                 // that size.
-                if (per.Length > 60 * 1024 * 1024)
+                if (compressed.Length > 60 * 1024 * 1024)
                 {
-                    listBytes = document.PodzielTabliceBytow(per, 60 * 1024 * 1024);
+                    listBytes = document.PodzielTabliceBytow(compressed, 60 * 1024 * 1024);
                 }
 
                 else
                 {
                     listBytes = new List<byte[]>();
-                    listBytes.Add(per);
+                    listBytes.Add(compressed);
 
                 }
 
@@ -145,8 +145,8 @@ namespace BeltaVo
                 foreach (var item in listBytes)
                 {
                     AES256 file = new AES256();
-                    file.fileAES256 = cryptografy.SzyfrujAes(item);
-                    file.MD5 = cryptografy.HaszujMD5(file.fileAES256);
+                    file.fileAES256 = cryptography.SzyfrujAes(item);
+                    file.MD5 = cryptography.HaszujMD5(file.fileAES256);
                     var fileName = System.IO.Path.GetFileName(JPKFile);
                     // The part number goes before the first dot, e.g. a.xml becomes a-000.xml.zip;
                     // from ten parts on the suffix grows to three digits, e.g. -0010.
@@ -156,18 +156,18 @@ namespace BeltaVo
                     counter++;
                 }
 
-                var SystemCode = PobierzKodFormularza(JPKFile);
+                var systemCode = PobierzKodFormularza(JPKFile);
                 // The size of the original uncompressed file, as opposed to the encrypted part
                 // sizes.
                 var fileSize = File.ReadAllBytes(JPKFile).Length.ToString();
-                var aesKey = cryptografy.SzyfrujKluczAes();
+                var aesKey = cryptography.SzyfrujKluczAes();
 
                 if (aesKey == null)
                 {
                     throw new CryptographicException("Nie można zaszyforwać klucza AES");
                 }
 
-                XDocument xml = document.UtworzXmlZadania(aesKey, SystemCode, Path.GetFileName(JPKFile), skrot, fileSize, files, cryptografy.IV, documentType);
+                XDocument xml = document.UtworzXmlZadania(aesKey, systemCode, Path.GetFileName(JPKFile), skrot, fileSize, files, cryptography.IV, documentType);
 
                 /* podpis */
                 XmlDocument docSigned = signature.PodpiszXml(DoXmlDocument(xml));
@@ -176,14 +176,13 @@ namespace BeltaVo
                 {
                     // rest api
 
-                  InitUploadObject init = new InitUploadObject();
-                  init = clientRest.InitUploadSigned(docSigned);
+                  InitUploadObject init = clientRest.InitUploadSigned(docSigned);
                   clientRest.PutBlob(init, files);
                   clientRest.FinishUpload(init, JPKFile);
 
                     if (!System.IO.Directory.Exists(Properties.Settings.Default.Archiwum))
                     {
-                        var tmp = System.IO.Directory.CreateDirectory(Properties.Settings.Default.Archiwum);
+                        System.IO.Directory.CreateDirectory(Properties.Settings.Default.Archiwum);
                     }
                
                     // Przeniesienie pliku do folderu archiwalnego

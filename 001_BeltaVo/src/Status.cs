@@ -129,7 +129,7 @@ namespace BeltaVo
                    new XElement(nameSpace1 + "refId",
                         referenceName),
                    new XElement(nameSpace1 + "Status",
-                        (int)req.Code),
+                        req.Code),
                    new XElement(nameSpace1 + "StatusOpis",
                         req.Description)
                  ))));

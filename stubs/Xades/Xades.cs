@@ -9,8 +9,6 @@ using System.Xml;
 
 namespace Microsoft.Xades
 {
-    public enum SignatureStandard { XmlDsig, Xades }
-
     public class XadesSignedXml : SignedXml
     {
         public const string XadesNamespaceUri = "http://uri.etsi.org/01903/v1.3.2#";
@@ -22,8 +20,6 @@ namespace Microsoft.Xades
 
         /// <summary>Id given to the SignatureValue element in GetXml.</summary>
         public string SignatureValueId { get; set; }
-
-        public SignatureStandard SignatureStandard => qualifyingProperties == null ? SignatureStandard.XmlDsig : SignatureStandard.Xades;
 
         /// <summary>
         /// Adds the qualifying properties as an Object of the signature and a reference to their
