@@ -24,10 +24,7 @@ namespace landalor
         {
             
 
-            string url = url_string;
-            string json = GetJson(url);
-
-            odpowiedz = json;
+            odpowiedz = GetJson(url_string);
 
             
         }

@@ -35,7 +35,7 @@ namespace landalor
             file = "c:\\taltavio2us\\upo\\"+ file+ ".status";
 
             zapisz_do_temp(file);
-            zapisz_do_temp(Path.GetFileName(file).ToString());
+            zapisz_do_temp(Path.GetFileName(file));
 
 
             zapisz_do_temp("Plik SPRAWDZAM1 ");
@@ -55,7 +55,7 @@ namespace landalor
                 return "Plik " + file + " nie zawiera numeru referencyjnego";
 
 
-            zapisz_do_temp(refId.ToString());
+            zapisz_do_temp(refId);
 
 
             if (SprawdzPolaczenieInternetowe())
@@ -75,12 +75,11 @@ namespace landalor
                         File.WriteAllText(file.Replace(".status", ".upo"), req.Upo);
 
 
-                        string _inputXml = req.Upo;
                         // upo.xsl is resolved against the current working directory, not the
                         // program folder.
-                        string _xsltString = File.ReadAllText("upo.xsl");
+                        string xslt = File.ReadAllText("upo.xsl");
 
-                        string transformedXml = TransformXMLToHTML(_inputXml, _xsltString);
+                        string transformedXml = TransformXMLToHTML(req.Upo, xslt);
 
                         File.WriteAllText(file.Replace(".status", ".html"), transformedXml);
                         Process.Start(file.Replace(".status", ".html"));
@@ -185,7 +184,7 @@ namespace landalor
 
             // Certificates come from the current user's personal store; the last one whose subject
             // contains the service name wins.
-            var certificates = CertificatesHelper.GetCertificatesFrom(CertificateStore.CurrentUserMy);
+            var certificates = CertificatesHelper.GetCertificatesFrom(CertificateStore.My);
 
             zapisz_do_temp("Pobieram_status_ceryfikat2: CN=e-dokumenty.mf.gov.pl");
 
@@ -214,25 +213,23 @@ namespace landalor
 
             zapisz_do_temp(referenceNumber);
 
-            string url_transfer = BeltaVo.Properties.Settings.Default.Status;
-
-            string url = url_transfer + referenceNumber;
+            string url = BeltaVo.Properties.Settings.Default.Status + referenceNumber;
 
 
             zapisz_do_temp("Uzywam HTTP2");
 
-            JSON_HTTP2 HTTP2 = new JSON_HTTP2();
-            HTTP2.Wykonaj(url);
+            JSON_HTTP2 http = new JSON_HTTP2();
+            http.Wykonaj(url);
 
             zapisz_do_temp("pobieram status nowy");
            
 
             // A null or empty body deserializes to null, which makes the Description log line
             // throw; an answer without a description is logged as an empty line.
-            StatusRequest status_1 = JsonConvert.DeserializeObject<StatusRequest>(HTTP2.odpowiedz);
+            StatusRequest status = JsonConvert.DeserializeObject<StatusRequest>(http.odpowiedz);
 
-            zapisz_do_temp(status_1.Description);
-            zapisz_do_temp(status_1.Code.ToString());
+            zapisz_do_temp(status.Description);
+            zapisz_do_temp(status.Code.ToString());
 
 
 
@@ -240,7 +237,7 @@ namespace landalor
 
 
             zapisz_do_temp("wychodze z funkcji");
-            return status_1;
+            return status;
 
         }
 
@@ -254,14 +251,12 @@ namespace landalor
             {
                 var StatusElement = documentXml.Descendants()
                     .Where(p => p.Name.LocalName == "Status")
-                    .Select(p => p)
                     .SingleOrDefault();
 
                 StatusElement.Value = req.Code.ToString();
 
                 var OpisElement = documentXml.Descendants()
                     .Where(p => p.Name.LocalName == "StatusOpis")
-                    .Select(p => p)
                     .SingleOrDefault();
 
                 OpisElement.Value = req.Description;

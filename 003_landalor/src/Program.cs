@@ -25,7 +25,6 @@ namespace landalor
                 return;
             }
             MessageBox.Show(args[0]);
-            var path = Settings.Default.Upo;
             var result = Upo.SprawdzStatus(args[0]);
             // A non-null result is always an error message; null means the check completed.
             if (result != null) MessageBox.Show(result,"Błąd"); 

@@ -47,8 +47,8 @@ namespace landalor
                             // swapping the ".status" suffix.
                             File.WriteAllText(file.Replace(".status", ".upo"),statusrequest.Upo);
                             
-                            var upo = TransformXMLToHTML(statusrequest.Upo,File.ReadAllText(Settings.Default.Xslt));
-                            File.WriteAllText(file.Replace(".status",".html"),upo);
+                            var html = TransformXMLToHTML(statusrequest.Upo,File.ReadAllText(Settings.Default.Xslt));
+                            File.WriteAllText(file.Replace(".status",".html"),html);
                             System.Diagnostics.Process.Start(file.Replace(".status",".html"));
                             
                             // The local status is updated only after the receipt is saved and
@@ -124,21 +124,21 @@ namespace landalor
         private static StatusRequest PobierzStatus(string referenceNumber)
         {
             // ------ Obsługa certyfikatu na bazie technik dostarczanych przez XadesNetLib 
-            var x509Certificate2Collection = CertificatesHelper.GetCertificatesFrom(CertificateStore.Personal);
+            var x509Certificate2Collection = CertificatesHelper.GetCertificatesFrom(CertificateStore.My);
             // If no certificate subject matches, this empty certificate is sent; with several
             // matches the last one wins.
-            var valid_certyficate = new X509Certificate2();
+            var validCertificate = new X509Certificate2();
             foreach (var certificate in x509Certificate2Collection)
             {
                 if (certificate.Subject.Contains(Settings.Default.Certyfikat))
-                    valid_certyficate = certificate;
+                    validCertificate = certificate;
             }
 
             var url = Settings.Default.Status + referenceNumber;
             var client = new RestClient(url);
 
             client.ClientCertificates = new X509CertificateCollection();
-            client.ClientCertificates.Add(valid_certyficate);
+            client.ClientCertificates.Add(validCertificate);
             
             var request = new RestRequest(Method.GET);
             var response = client.Execute(request);

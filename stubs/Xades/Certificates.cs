@@ -1,10 +1,10 @@
 // Stand-in for XadesNetLib's certificate helper, which no package registry serves: only what BeltaVo and
-// the two landalor programs call. Every store value they use names the current user's personal store.
+// the two landalor programs call: the current user's personal store.
 using System.Security.Cryptography.X509Certificates;
 
 namespace XadesNetLib.Utils.Certificates
 {
-    public enum CertificateStore { My, CurrentUserMy, Personal }
+    public enum CertificateStore { My }
 
     public static class CertificatesHelper
     {
