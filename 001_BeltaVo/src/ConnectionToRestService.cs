@@ -93,7 +93,7 @@ namespace BeltaVo
                     Status status = new Status();
                     status.ZapiszStatusDoXml(FileName, response.StatusCode, request.ReferenceNumber, response.Content);
                     Log logs = new Log();
-                    logs.UtorzLog(FileName, request.ReferenceNumber);
+                    logs.UtworzLog(FileName, request.ReferenceNumber);
                     throw new ConnectionException();
                 }
             }
@@ -142,7 +142,7 @@ namespace BeltaVo
                 Status status = new Status();
                 status.ZapiszStatusDoXml(fileName, responseRest.StatusCode, request.ReferenceNumber, responseRest.Content);
                 Log logs = new Log();
-                logs.UtorzLog(fileName, request.ReferenceNumber);
+                logs.UtworzLog(fileName, request.ReferenceNumber);
                 throw new ConnectionException();
             }
         }
@@ -162,14 +162,14 @@ namespace BeltaVo
                 Status status = new Status();
                 status.ZapiszStatusDoXml(fileName, response.StatusCode, referenceNumber, response.Content);
                 Log logs = new Log();
-                logs.UtorzLog(fileName, referenceNumber);
+                logs.UtworzLog(fileName, referenceNumber);
                 throw new ConnectionException();
             }
             var statusContent = JsonConvert.DeserializeObject<StatusRequest>(response.Content);
             Status statusObject = new Status();
             statusObject.ZapiszStatusDoXml(statusContent, fileName, referenceNumber);
             Log log = new Log();
-            log.UtorzLog(fileName, referenceNumber);
+            log.UtworzLog(fileName, referenceNumber);
 
         }
     }

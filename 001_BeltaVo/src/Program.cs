@@ -203,7 +203,7 @@ namespace BeltaVo
                 catch(CryptographicException ex)
                 {
                     Log log = new Log();
-                    log.UtorzLog(System.IO.Path.GetFileName(JPKFile));
+                    log.UtworzLog(System.IO.Path.GetFileName(JPKFile));
                     var blad = System.IO.Path.ChangeExtension(path, ".blad");
                     Status status = new Status();
                     status.ZapiszBladDoPliku(blad, ex.Message);
@@ -213,7 +213,7 @@ namespace BeltaVo
                 catch (ConnectionException cex)
                 {
                     Log log = new Log();
-                    log.UtorzLog(Path.GetFileName(JPKFile));
+                    log.UtworzLog(Path.GetFileName(JPKFile));
                     MessageBox.Show(cex.Message, "Błąd połączenia");
                     
                     return;
@@ -233,7 +233,7 @@ namespace BeltaVo
                 catch (CannotReadInitUploadObjectException ex)
                 {
                     Log log = new Log();
-                    log.UtorzLog(Path.GetFileName(JPKFile));
+                    log.UtworzLog(Path.GetFileName(JPKFile));
                     var blad = System.IO.Path.ChangeExtension(path, ".blad");
                     Status status = new Status();
                     status.ZapiszBladDoPliku(blad, ex);
@@ -241,7 +241,7 @@ namespace BeltaVo
                 catch (Exception ex)
                 {
                     Log log = new Log();
-                    log.UtorzLog(Path.GetFileName(JPKFile));
+                    log.UtworzLog(Path.GetFileName(JPKFile));
                     var blad = System.IO.Path.ChangeExtension(path, ".blad");
                     Status status = new Status();
                     status.ZapiszBladDoPliku(blad, ex.Message);

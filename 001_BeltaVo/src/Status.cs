@@ -6,10 +6,8 @@ namespace BeltaVo
 {
     class Status
     {
-        XNamespace nameSpace = "http://schemas.xmlsoap.org/soap/envelope/";
-        XNamespace nameSpace2 = "ns:refId";
-        XNamespace nameSpace1 = "https://bramka.e-deklaracje.mf.gov.pl/xsd";
-        XNamespace ns = "ns";
+        XNamespace soapNamespace = "http://schemas.xmlsoap.org/soap/envelope/";
+        XNamespace responseNamespace = "https://bramka.e-deklaracje.mf.gov.pl/xsd";
 
 
         /// <summary>
@@ -27,21 +25,21 @@ namespace BeltaVo
             // Status gets the numeric value and StatusOpis its text form.
             XDocument xml = new XDocument(
             new XDeclaration("1.0", "UTF-8", ""),
-            new XElement(nameSpace + "Envelope",
-            new XAttribute(XNamespace.Xmlns + "soapenv", nameSpace),
-            new XElement(nameSpace + "Body",
-               new XElement(nameSpace1 + "sendDocumentResponse",
-                   new XAttribute(XNamespace.Xmlns + "ns", nameSpace1),
-                       new XElement(nameSpace1 + "refId",
+            new XElement(soapNamespace + "Envelope",
+            new XAttribute(XNamespace.Xmlns + "soapenv", soapNamespace),
+            new XElement(soapNamespace + "Body",
+               new XElement(responseNamespace + "sendDocumentResponse",
+                   new XAttribute(XNamespace.Xmlns + "ns", responseNamespace),
+                       new XElement(responseNamespace + "refId",
                             referenceName
                         ),
-                       new XElement(nameSpace1 + "Status",
+                       new XElement(responseNamespace + "Status",
                             (int)e.Status
                         ),
-                       new XElement(nameSpace1 + "StatusOpis",
+                       new XElement(responseNamespace + "StatusOpis",
                             e.Status
                         ),
-                       new XElement(nameSpace1 +"Opis",
+                       new XElement(responseNamespace +"Opis",
                             e.Message
                         )))));
 
@@ -61,12 +59,12 @@ namespace BeltaVo
 
             XDocument xml = new XDocument(
             new XDeclaration("1.0", "UTF-8", ""),
-            new XElement(nameSpace + "Envelope",
-            new XAttribute(XNamespace.Xmlns + "soapenv", nameSpace),
-            new XElement(nameSpace + "Body",
-               new XElement(nameSpace1 + "sendDocumentResponse",
-                   new XAttribute(XNamespace.Xmlns + "ns", nameSpace1),
-                       new XElement(nameSpace1 + "Błąd",
+            new XElement(soapNamespace + "Envelope",
+            new XAttribute(XNamespace.Xmlns + "soapenv", soapNamespace),
+            new XElement(soapNamespace + "Body",
+               new XElement(responseNamespace + "sendDocumentResponse",
+                   new XAttribute(XNamespace.Xmlns + "ns", responseNamespace),
+                       new XElement(responseNamespace + "Błąd",
                             error
                         )))));
 
@@ -87,18 +85,18 @@ namespace BeltaVo
 
             XDocument xml = new XDocument(
             new XDeclaration("1.0", "UTF-8", ""),
-            new XElement(nameSpace + "Envelope",
-            new XAttribute(XNamespace.Xmlns + "soapenv", nameSpace),
-            new XElement(nameSpace + "Body",
-               new XElement(nameSpace1 + "sendDocumentResponse",
-                   new XAttribute(XNamespace.Xmlns + "ns", nameSpace1),
-                   new XElement(nameSpace1+"refId",
+            new XElement(soapNamespace + "Envelope",
+            new XAttribute(XNamespace.Xmlns + "soapenv", soapNamespace),
+            new XElement(soapNamespace + "Body",
+               new XElement(responseNamespace + "sendDocumentResponse",
+                   new XAttribute(XNamespace.Xmlns + "ns", responseNamespace),
+                   new XElement(responseNamespace+"refId",
                         referenceName),
-                   new XElement(nameSpace1 +"Status",
+                   new XElement(responseNamespace +"Status",
                         (int)status),
-                   new XElement(nameSpace1 +"StatusOpis",
+                   new XElement(responseNamespace +"StatusOpis",
                         status),
-                   new XElement(nameSpace1 +"Opis",
+                   new XElement(responseNamespace +"Opis",
                         answer)
                    ))));
 
@@ -121,16 +119,16 @@ namespace BeltaVo
 
             XDocument xml = new XDocument(
             new XDeclaration("1.0", "UTF-8", ""),
-            new XElement(nameSpace + "Envelope",
-            new XAttribute(XNamespace.Xmlns + "soapenv", nameSpace),
-            new XElement(nameSpace + "Body",
-               new XElement(nameSpace1 + "sendDocumentResponse",
-                   new XAttribute(XNamespace.Xmlns + "ns", nameSpace1),
-                   new XElement(nameSpace1 + "refId",
+            new XElement(soapNamespace + "Envelope",
+            new XAttribute(XNamespace.Xmlns + "soapenv", soapNamespace),
+            new XElement(soapNamespace + "Body",
+               new XElement(responseNamespace + "sendDocumentResponse",
+                   new XAttribute(XNamespace.Xmlns + "ns", responseNamespace),
+                   new XElement(responseNamespace + "refId",
                         referenceName),
-                   new XElement(nameSpace1 + "Status",
+                   new XElement(responseNamespace + "Status",
                         req.Code),
-                   new XElement(nameSpace1 + "StatusOpis",
+                   new XElement(responseNamespace + "StatusOpis",
                         req.Description)
                  ))));
 
