@@ -28,7 +28,7 @@ namespace Terminal_POLCARD_Platnosc
         private string tlv_resptype;
         private string status = "Czekam na autoryzację";
         private int Pin_bledny = 0;
-        private Zapis z1;
+        private Zapis zapis;
         /// <summary>
         /// Created once and never reconnected here. If the peer closes before sending anything, the
         /// completion handler disposes it and sets it to null, so every later call fails into
@@ -70,7 +70,7 @@ namespace Terminal_POLCARD_Platnosc
             tlv_wersja = wersja;
             tlv_datawersji = datawersji;
             tlv_resptype = resptype;
-            z1 = new Zapis();
+            zapis = new Zapis();
         }
         #endregion
         #region Metody
@@ -171,16 +171,16 @@ namespace Terminal_POLCARD_Platnosc
                 sendBuffer[1] = Convert.ToByte(sendBuffer.Length - 2);
                 // Zapis skips a line equal to the last one it wrote, so logging the same frame
                 // again after Send adds no second line.
-                z1.Zapisz(sendBuffer);
+                zapis.Zapisz(sendBuffer);
                 clear_recBuffer();
                 clientSocket.Connect(ip_plik, port);
                 clientSocket.Send(sendBuffer);
-                z1.Zapisz(sendBuffer);
+                zapis.Zapisz(sendBuffer);
                 clear_recBuffer();
                 // Blocks until data arrives. One call takes whatever has arrived, up to the buffer
                 // size.
                 clientSocket.Receive(recBuffer);
-                z1.Zapisz(recBuffer);
+                zapis.Zapisz(recBuffer);
                 Dane_Transakcji[0] = ASCII(recBuffer);
             }
             catch (Exception ex)
@@ -209,10 +209,10 @@ namespace Terminal_POLCARD_Platnosc
                 AppendSpecifiedByte(ref sendBuffer, 0x7C);
                 sendBuffer[1] = Convert.ToByte(sendBuffer.Length - 2);
                 clientSocket.Send(sendBuffer);
-                z1.Zapisz(sendBuffer);
+                zapis.Zapisz(sendBuffer);
                 clear_recBuffer();
                 clientSocket.Receive(recBuffer);
-                z1.Zapisz(recBuffer);
+                zapis.Zapisz(recBuffer);
             }
             catch (Exception ex)
             {
@@ -239,10 +239,10 @@ namespace Terminal_POLCARD_Platnosc
                 AppendSpecifiedByte(ref sendBuffer, 0x7C);
                 sendBuffer[1] = Convert.ToByte(sendBuffer.Length - 2);
                 clientSocket.Send(sendBuffer);
-                z1.Zapisz(sendBuffer);
+                zapis.Zapisz(sendBuffer);
                 clear_recBuffer();
                 clientSocket.Receive(recBuffer);
-                z1.Zapisz(recBuffer);
+                zapis.Zapisz(recBuffer);
             }
             catch (Exception ex)
             {
@@ -266,10 +266,10 @@ namespace Terminal_POLCARD_Platnosc
                 AppendSpecifiedByte(ref sendBuffer, 0x7C);
                 sendBuffer[1] = Convert.ToByte(sendBuffer.Length - 2);
                 clientSocket.Send(sendBuffer);
-                z1.Zapisz(sendBuffer);
+                zapis.Zapisz(sendBuffer);
                 clear_recBuffer();
                 clientSocket.Receive(recBuffer);
-                z1.Zapisz(recBuffer);
+                zapis.Zapisz(recBuffer);
             }
             catch (Exception ex)
             {
@@ -346,7 +346,7 @@ namespace Terminal_POLCARD_Platnosc
                     sendBuffer[1] = Convert.ToByte(sendBuffer.Length - 2);
                 }
                 clientSocket.Send(sendBuffer);
-                z1.Zapisz(sendBuffer);
+                zapis.Zapisz(sendBuffer);
             }
             catch (Exception ex)
             {
@@ -470,7 +470,7 @@ namespace Terminal_POLCARD_Platnosc
                 x = 1;
                 bufor_out_str = ASCII(recBuffer);
                 x = 2;
-                z1.Zapisz(recBuffer);
+                zapis.Zapisz(recBuffer);
                 x = 3;
                 // All spaces are removed and the text is upper-cased, which is why the text labels
                 // below have no spaces.

@@ -12,11 +12,11 @@ namespace Terminal_POLCARD_Platnosc
     /// </summary>
     public class la_kod_aut : Form
     {
-        IP ip1 = new IP();
-        Zapis z1;
-        DaneTransakcji dt1;
-        Poloczenie p1;
-        Wczytywanie_Danych_Transakcji wdt1 = new Wczytywanie_Danych_Transakcji();
+        IP ip = new IP();
+        Zapis zapis;
+        DaneTransakcji daneTransakcji;
+        Poloczenie poloczenie;
+        Wczytywanie_Danych_Transakcji wdt = new Wczytywanie_Danych_Transakcji();
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.TextBox TB_Status;
@@ -29,10 +29,10 @@ namespace Terminal_POLCARD_Platnosc
         public la_kod_aut()
         {
             InitializeComponent();
-            z1 = new Zapis();
-            dt1 = new DaneTransakcji();
+            zapis = new Zapis();
+            daneTransakcji = new DaneTransakcji();
             // Called in the constructor, so it runs before Form1_Shown writes any new result.
-            dt1.Delete();            
+            daneTransakcji.Delete();            
         }
         private void Form1_Load(object sender, EventArgs e) { }
 
@@ -41,16 +41,16 @@ namespace Terminal_POLCARD_Platnosc
             // "Brak_Pliku" in the first element means there is no settings file. The other indexes
             // are: 1 amount, 2 IP, 3 cash-back amount, 4 refund amount, 5 port, 6 version, 7
             // version date, 8 response type, which also selects a command.
-            if (wdt1.Wydaj_Dane_z_pliku()[0] != "Brak_Pliku")
+            if (wdt.Wydaj_Dane_z_pliku()[0] != "Brak_Pliku")
             {
-                string Kwota= wdt1.Wydaj_Dane_z_pliku()[1];
-                string Kwota_CashBack = wdt1.Wydaj_Dane_z_pliku()[3];
-                string IP = wdt1.Wydaj_Dane_z_pliku()[2];
-                string Kwota_Zwrotu = wdt1.Wydaj_Dane_z_pliku()[4];
-                string Adress_Port = wdt1.Wydaj_Dane_z_pliku()[5];
-                string Wersja = wdt1.Wydaj_Dane_z_pliku()[6];
-                string Data_Wersji= wdt1.Wydaj_Dane_z_pliku()[7];
-                string Komenda = wdt1.Wydaj_Dane_z_pliku()[8];
+                string Kwota= wdt.Wydaj_Dane_z_pliku()[1];
+                string Kwota_CashBack = wdt.Wydaj_Dane_z_pliku()[3];
+                string IP = wdt.Wydaj_Dane_z_pliku()[2];
+                string Kwota_Zwrotu = wdt.Wydaj_Dane_z_pliku()[4];
+                string Adress_Port = wdt.Wydaj_Dane_z_pliku()[5];
+                string Wersja = wdt.Wydaj_Dane_z_pliku()[6];
+                string Data_Wersji= wdt.Wydaj_Dane_z_pliku()[7];
+                string Komenda = wdt.Wydaj_Dane_z_pliku()[8];
 
                 // An empty or non-numeric port falls back to 8282, e.g. "" or "abc" gives 8282 and
                 // "9000" gives 9000.
@@ -59,25 +59,25 @@ namespace Terminal_POLCARD_Platnosc
                 try { Adress_Port_Int = int.Parse(Adress_Port); } catch (FormatException) { Adress_Port_Int = 8282; }
 
 
-                z1.Zapiszs("Próbuję łaczyć do:"+ IP+ ":"+ Adress_Port_Int);
-                p1 = new Poloczenie(Kwota, Kwota_CashBack, IP, Kwota_Zwrotu, Adress_Port_Int, Wersja, Data_Wersji, Komenda);
-                string Info=p1.Polacz();
+                zapis.Zapiszs("Próbuję łaczyć do:"+ IP+ ":"+ Adress_Port_Int);
+                poloczenie = new Poloczenie(Kwota, Kwota_CashBack, IP, Kwota_Zwrotu, Adress_Port_Int, Wersja, Data_Wersji, Komenda);
+                string Info=poloczenie.Polacz();
                 if (Komenda.Equals("5"))
                 {
-                    p1.ecr_get_last_transaction();
+                    poloczenie.ecr_get_last_transaction();
                 }else if (Komenda.Equals("6"))
                 {
-                    p1.ecr_cutoff_report_start();
+                    poloczenie.ecr_cutoff_report_start();
                 }
                 else if (Komenda.Equals("7"))
                 {
-                    p1.ecr_cutoff_start();
+                    poloczenie.ecr_cutoff_start();
                 }
                 if (Info != "błąd")
                 {                   
-                    lb_IP.Text = ip1.IP_Adress();
-                    dt1.PlikStartu();
-                    p1.TransakcjaKarta();
+                    lb_IP.Text = ip.IP_Adress();
+                    daneTransakcji.PlikStartu();
+                    poloczenie.TransakcjaKarta();
                   
                     
                     // 240.00 seconds is four minutes. Setting it to zero is how a final status
@@ -91,8 +91,8 @@ namespace Terminal_POLCARD_Platnosc
                     {
                         try
                         {
-                            p1.Czekaj();
-                            string Info_Status = p1.GetStatus();
+                            poloczenie.Czekaj();
+                            string Info_Status = poloczenie.GetStatus();
                             
                             // Padding with spaces keeps Substring from throwing when the status is
                             // shorter than the 21 characters of "Czekam na autoryzację". A null
@@ -115,13 +115,13 @@ namespace Terminal_POLCARD_Platnosc
                     }                   
                     st.Stop();
 
-                    string[] Wydaj_Dane = p1.Zwroc_Dane();
+                    string[] Wydaj_Dane = poloczenie.Zwroc_Dane();
                     la_TID.Text="TID:" + Wydaj_Dane[0];
                     la_KOD.Text = "KOD AUT.:" + Wydaj_Dane[1];
                     // A missing approval code is recorded as an error together with the last
                     // status shown. Otherwise the returned data is saved.
-                    if (Wydaj_Dane[1] == null) { dt1.Błąd("Brak kodu aktoryzacji," + this.Text); } else { dt1.ZapiszDane(Wydaj_Dane); }
-                    z1.Zapiszs("koniec sesji");
+                    if (Wydaj_Dane[1] == null) { daneTransakcji.Błąd("Brak kodu aktoryzacji," + this.Text); } else { daneTransakcji.ZapiszDane(Wydaj_Dane); }
+                    zapis.Zapiszs("koniec sesji");
                     // A final status has started the close timer, which shows it, the TID and the
                     // code until the form closes; without one the process ends here.
                     if (!timer1.Enabled) Environment.Exit(1);
@@ -154,14 +154,14 @@ namespace Terminal_POLCARD_Platnosc
                 case "Odmowa":
                     TB_Status.AppendText(this.Text);
                     TB_Status.BackColor = System.Drawing.Color.Red;
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     timer1.Start();
                     break;
 
                 case "Zwrot na kartę zakceptowany":
                     TB_Status.AppendText(this.Text);
                     TB_Status.BackColor = System.Drawing.Color.Green;
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     timer1.Start();
                     break;
                     
@@ -170,14 +170,14 @@ namespace Terminal_POLCARD_Platnosc
                     TB_Status.AppendText("Nastąpił problem z autoryzacją");
                     TB_Status.AppendText("\r\n 1. Spróbuj ponownie wykonać tranzakcję");
                     TB_Status.AppendText("\r\n 2. Skontaktuj się z firmą Polcard +48225153000");
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     timer1.Start();
                     break;
 
                 case "Kwota traskacji zbyt niska, kwota minimalna kwota to 1 złoty":
                     TB_Status.AppendText(this.Text);
                     TB_Status.BackColor = System.Drawing.Color.Red;
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     timer1.Start();
                     break;
 
@@ -185,21 +185,21 @@ namespace Terminal_POLCARD_Platnosc
                     TB_Status.AppendText(this.Text);
                     TB_Status.AppendText("\r\n Maksymalna kwota to 20000,00 zł");
                     TB_Status.BackColor = System.Drawing.Color.Red;
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     timer1.Start();
                     break;
 
                 case "Nastąpił błąd podczas realizacji transakcji":
                     TB_Status.AppendText(this.Text);
                     TB_Status.BackColor = System.Drawing.Color.Red;
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     timer1.Start();
                     break;
 
                 case "Autoryzacja niemożliwa":
                     TB_Status.AppendText(this.Text);
                     TB_Status.BackColor = System.Drawing.Color.Red;
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     timer1.Start();
                     break;
 
@@ -212,7 +212,7 @@ namespace Terminal_POLCARD_Platnosc
                 // goes through Błąd.
                 case "Transakcja zakceptowana":
                     TB_Status.AppendText(this.Text);
-                    dt1.Autoryzacja(this.Text);
+                    daneTransakcji.Autoryzacja(this.Text);
                     TB_Status.BackColor = System.Drawing.Color.Green;
                     timer1.Start();
                     break;
@@ -220,35 +220,35 @@ namespace Terminal_POLCARD_Platnosc
                 case "Błędny odczyt karty":
                     TB_Status.AppendText(this.Text);
                     TB_Status.BackColor = System.Drawing.Color.Red;
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     timer1.Start();
                     break;
 
                 case "Transakcja została anulowana":
                     TB_Status.AppendText(this.Text);
                     TB_Status.BackColor = System.Drawing.Color.Red;
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     timer1.Start();
                     break;
 
                 case "Brak pliku konfiguracyjnego":
                     TB_Status.AppendText(this.Text);
                     TB_Status.BackColor = System.Drawing.Color.Red;
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     timer1.Start();
                     break;
 
                 case "Zatrzymać kartę!":
                     TB_Status.AppendText(this.Text);
                     TB_Status.BackColor = System.Drawing.Color.Red;
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     break;
 
                 case "Brak połączenia":
                     TB_Status.AppendText(this.Text);
                     TB_Status.AppendText("\r\n 1. Sprawdź połączenie z internetem");
                     TB_Status.AppendText("\r\n 2. Sprawdź ustawienia IP");
-                    dt1.Błąd(this.Text);
+                    daneTransakcji.Błąd(this.Text);
                     but_pon.Visible = true;
                     break;
 

@@ -41,7 +41,7 @@ namespace ECRTestApplication
         /// <summary>
         /// This stays null unless a terminal address was read at load.
         /// </summary>
-        private Konfiguracja k1 = null;
+        private Konfiguracja konfiguracja = null;
        
         /// <summary>
         /// The single services object is shared by every worker thread and every event handler on
@@ -509,9 +509,9 @@ namespace ECRTestApplication
                     // This object is created only on the path where a terminal address was found.
                     // Its two calls run right after the address thread has been started, without
                     // waiting for that thread to finish.
-                    k1 = new Konfiguracja();
-                    k1.serverstart();
-                    k1.certyfikat();
+                    konfiguracja = new Konfiguracja();
+                    konfiguracja.serverstart();
+                    konfiguracja.certyfikat();
 
 
                 }

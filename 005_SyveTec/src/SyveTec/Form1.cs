@@ -20,7 +20,7 @@ namespace SyveTec
         private System.Windows.Forms.Label label2;
         private System.Windows.Forms.Timer timer1;
 
-        Wczytywanie_Danych_Transakcji wdt1 = new Wczytywanie_Danych_Transakcji();
+        Wczytywanie_Danych_Transakcji wdt = new Wczytywanie_Danych_Transakcji();
 
         private System.ComponentModel.IContainer components = null;
 
@@ -38,7 +38,7 @@ namespace SyveTec
                 // Counts attempts that ended neither in an accepted sale nor in a declined one.
                 int Licznik_Transakcji = 0;
                 Wyświetl("Zaczynam");
-                dane = wdt1.Wydaj_Dane_z_pliku();
+                dane = wdt.Wydaj_Dane_z_pliku();
                 esWrap.ES_initialize();
                 esWrap.ES_setProtocol(esWrap.ecr_communicationProtocol.PROTOCOL_ESERVICE);
                 // An empty IP selects the serial link on dane[5] at 8N1 and 115200 baud.
@@ -52,7 +52,7 @@ namespace SyveTec
                     esWrap.ecr_status status = esWrap.ES_setTcpIpLink(ip, port, timeout);
                     if(status != esWrap.ecr_status.ECR_OK)
                     {
-                        wdt1.Create_File("blad", "problem z polaczeniem na ip:" + dane[2] + ":" + dane[3]);
+                        wdt.Create_File("blad", "problem z polaczeniem na ip:" + dane[2] + ":" + dane[3]);
                         return;
                     }
                 }
@@ -64,7 +64,7 @@ namespace SyveTec
                                     10000);
                     if (status != esWrap.ecr_status.ECR_OK)
                     {
-                        wdt1.Create_File("blad", "problem z polaczeniem na comm:" + dane[5]);
+                        wdt.Create_File("blad", "problem z polaczeniem na comm:" + dane[5]);
                         return;
                     }
                 }
@@ -80,7 +80,7 @@ namespace SyveTec
                     // A declined sale is final and is never retried.
                     if(output.Equals("problem z zakonczeniem wykonania transakcji"))
                     {
-                        wdt1.Create_File("blad", "Wycofano sie z transakcji");
+                        wdt.Create_File("blad", "Wycofano sie z transakcji");
                         return;
                     }
                     else
@@ -91,7 +91,7 @@ namespace SyveTec
                     // and the last message, e.g. "31.Terminal zajety".
                     if (Licznik_Transakcji>30)
                     {
-                        wdt1.Create_File("blad", Licznik_Transakcji + "." + output);
+                        wdt.Create_File("blad", Licznik_Transakcji + "." + output);
                         return;
                     }    
                     else
@@ -100,7 +100,7 @@ namespace SyveTec
             }
             catch (Exception ex)
             {
-                wdt1.Create_File("blad", ex.Message);
+                wdt.Create_File("blad", ex.Message);
             }
         }
 
@@ -199,7 +199,7 @@ namespace SyveTec
                 if (transactionResult == esWrap.ecr_transactionResult.RESULT_TRANS_ACCEPTED)
                 {
                     Wyświetl("Zapłacone");
-                    wdt1.Create_File("aut", "OK");
+                    wdt.Create_File("aut", "OK");
                     return "";
                 }
                 else
