@@ -491,8 +491,8 @@ namespace Terminal_POLCARD_Platnosc
                     case "2810000":
                         // Field 4 holds the result code. A value not listed here leaves the
                         // waiting text and does not end the wait.
-                        var a1 = danewiad[4].ToUpper();
-                        switch (a1)
+                        var kod_wyniku = danewiad[4].ToUpper();
+                        switch (kod_wyniku)
                         {
                             case "0000": 
                                 if (kwota_plik_do_zwrotu_na_karte != "")
@@ -522,7 +522,7 @@ namespace Terminal_POLCARD_Platnosc
                             case "4502":
                             case "4600":
                             case "4601":
-                                status = "Odmowa(" + a1 + ")";
+                                status = "Odmowa(" + kod_wyniku + ")";
                                 Dane_Transakcji[1] = "Błąd";
                                 receiveCompleted = true;
                                 break;
@@ -555,15 +555,13 @@ namespace Terminal_POLCARD_Platnosc
                         status = "Czekam na autoryzację";
                         break;
                     case "2821000":
-                        var a4 = danewiad[3].ToUpper();
-                        status = status + " " + a4;
+                        status = status + " " + danewiad[3].ToUpper();
                         break;
                     case "2841011": 
                         status = "Czekam na autoryzację";
                         break; 
                     case "2820010":
-                        var a5 = danewiad[3].ToUpper();
-                        status = status + " " + a5;
+                        status = status + " " + danewiad[3].ToUpper();
                         break;
                     case "2811011":
                         status = "Czekam na autoryzację";
